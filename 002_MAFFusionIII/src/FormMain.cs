@@ -1,0 +1,49 @@
+using System;
+using System.Windows.Forms;
+
+namespace MAF_FusionIII
+{
+    /// <summary>
+    /// The program's window: a tab for each control and the menus that call the file classes.
+    /// </summary>
+    public class FormMain : Form
+    {
+        public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
+        public readonly MenuStrip Menu = new MenuStrip();
+        public readonly StripChart.StripChart StripChart = new StripChart.StripChart { Dock = DockStyle.Fill };
+
+        public FormMain()
+        {
+            Text = "MAF Fusion III";
+            Size = new System.Drawing.Size(1000, 700);
+            AddTab("Strip Chart", StripChart);
+
+            ToolStripMenuItem file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Export Table...", null, (s, e) => ExportTable());
+            file.DropDownItems.Add("E&xit", null, (s, e) => Close());
+            Menu.Items.Add(file);
+            Controls.Add(Tabs);
+            Controls.Add(Menu);
+            MainMenuStrip = Menu;
+        }
+
+        private void AddTab(string title, Control control)
+        {
+            TabPage page = new TabPage(title);
+            page.Controls.Add(control);
+            Tabs.TabPages.Add(page);
+        }
+
+        /// <summary>
+        /// Asks which table to export; the tables themselves come with the grids.
+        /// </summary>
+        public FormSelectExportTable.ExportSelection ExportTable()
+        {
+            using (FormSelectExportTable form = new FormSelectExportTable())
+            {
+                form.ShowDialog(this);
+                return form.GetSelection();
+            }
+        }
+    }
+}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
@@ -16,15 +17,48 @@ namespace MafFusion.Tests
         /// so a modal ShowDialog started after this call can be answered).</summary>
         public static void WhenShown<T>(Action<T> act) where T : Form
         {
+            WhenShown(f => f is T, f => act((T)f));
+        }
+
+        public static void WhenShown(Func<Form, bool> which, Action<Form> act)
+        {
             Timer timer = new Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && which(f));
                 if (form == null) return;
                 timer.Stop();
                 act(form);
             };
             timer.Start();
+        }
+
+        /// <summary>Answers the next message box with the button of that text; its caption goes
+        /// to captions when given.</summary>
+        public static void AnswerMessageBox(string button, List<string> captions = null)
+        {
+            WhenShown(f => f.GetType().Name == "MessageBoxForm", f =>
+            {
+                if (captions != null) captions.Add(f.Text);
+                f.Controls.OfType<Button>().Single(b => b.Text == button).PerformClick();
+            });
+        }
+
+        /// <summary>Answers the next open or save dialog (Mono's own form) with a file's path.</summary>
+        public static void AnswerFileDialog(string path)
+        {
+            AnswerFileDialog(f => path);
+        }
+
+        /// <summary>The same, with a path made from the name the dialog proposes.</summary>
+        public static void AnswerFileDialog(Func<string, string> path)
+        {
+            WhenShown(f => f.GetType().Name == "DialogForm", f =>
+            {
+                ComboBox name = f.Controls.OfType<ComboBox>().Single(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                name.Text = path(name.Text);
+                f.Controls.OfType<Button>().Single(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+            });
         }
 
         /// <summary>Pumps messages until done() or the time runs out; returns done().</summary>

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Diagnostics.Eventing.Reader;
 using System.ComponentModel;
 using System.Timers;
-using Spire.Pdf;
-using Spire.Pdf.Graphics;
 using JalbevelSurfaceChartControl;
 #pragma warning disable 1591
 namespace ValroVio
@@ -1108,7 +1106,7 @@ namespace ValroVio
             gridColumns[gridPoint.X].NumericCellList[gridPoint.Y].CellValue = val;
             // Handlers run only for a real change, and only after the new value is stored.
             // DataCell is the cell object itself, so a handler reading it sees the new value.
-            if ((GridCellSetValue != null) && (val != prevValue))
+            if ((OnGridCellSetValue != null) && (val != prevValue))
             {
                 GridCellSetValueArgs args = new GridCellSetValueArgs();
                 args.ColumnHeaderValue = GetColumnHeaderCellValue(gridPoint.X);

@@ -693,7 +693,7 @@ namespace ValroVio
 					if (this.editingCell.CellType == NumericCellType.ColumnHeaderCell)
 					{
 						SetColumnHeaderCellValue(this.editingCell.Column, val);
-						if (this.h != null)
+						if (this.OnGridColumnHeaderCellSetValue != null)
 						{
 							GridColumnHeaderCellSetValueArgs e = new GridColumnHeaderCellSetValueArgs();
 							e.ColumnHeaderValue = GetColumnHeaderCellValue(this.editingCell.Column);
@@ -704,7 +704,7 @@ namespace ValroVio
 					else if (this.editingCell.CellType == NumericCellType.RowHeaderCell)
 					{
 						SetRowHeaderCellValue(this.editingCell.Row, val);
-						if (this.i != null)
+						if (this.OnGridRowHeaderCellSetValue != null)
 						{
 							GridRowHeaderCellSetValueArgs e = new GridRowHeaderCellSetValueArgs();
 							e.RowHeaderValue = GetRowHeaderCellValue(this.editingCell.Row);

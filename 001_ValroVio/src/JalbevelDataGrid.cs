@@ -368,20 +368,6 @@ namespace ValroVio
             Size = new Size(800, 400);
         }
 
-        //////////////////////////////////////////////////////////////////////
-        //
-        // events
-        //
-        #region events
-
-        event EventHandler<GridColumnHeaderCellSetValueArgs> GridColumnHeaderCellSetValue;
-        /// <summary>
-        /// These events have no access modifier, so they are private to this class.
-        /// </summary>
-        event EventHandler<GridRowHeaderCellSetValueArgs> GridRowHeaderCellSetValue;
-        event EventHandler<GridCellSetValueArgs> GridCellSetValue;
-
-        #endregion
 
         //////////////////////////////////////////////////////////////////////
         //

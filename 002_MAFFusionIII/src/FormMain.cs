@@ -10,12 +10,14 @@ namespace MAF_FusionIII
     {
         public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
         public readonly MenuStrip Menu = new MenuStrip();
+        public readonly ValroVio.JalbevelDataGrid SetupGrid = new ValroVio.JalbevelDataGrid { Dock = DockStyle.Fill };
         public readonly StripChart.StripChart StripChart = new StripChart.StripChart { Dock = DockStyle.Fill };
 
         public FormMain()
         {
             Text = "MAF Fusion III";
             Size = new System.Drawing.Size(1000, 700);
+            AddTab("Setup Table", SetupGrid);
             AddTab("Strip Chart", StripChart);
 
             ToolStripMenuItem file = new ToolStripMenuItem("&File");

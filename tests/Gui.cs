@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -71,6 +73,55 @@ namespace MafFusion.Tests
                 System.Threading.Thread.Sleep(5);
             }
             return done();
+        }
+
+        /// <summary>Calls a method of target that is not public (an input handler, say).</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                MethodInfo info = type.GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == method && m.GetParameters().Length == args.Length);
+                if (info != null) return info.Invoke(target, args);
+            }
+            throw new MissingMethodException(target.GetType().Name, method);
+        }
+
+        public static T Field<T>(object target, string name)
+        {
+            for (Type type = target.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (info != null) return (T)info.GetValue(target);
+            }
+            throw new MissingFieldException(target.GetType().Name, name);
+        }
+
+        /// <summary>A mouse press and release at p, through the control's own handlers.</summary>
+        public static void Click(Control control, Point p, MouseButtons button = MouseButtons.Left, int clicks = 1)
+        {
+            MouseEventArgs e = new MouseEventArgs(button, clicks, p.X, p.Y, 0);
+            Call(control, "OnMouseDown", e);
+            Call(control, "OnMouseUp", e);
+            if (clicks == 2) Call(control, "OnMouseDoubleClick", e);
+            Application.DoEvents();
+        }
+
+        public static Point Centre(Rectangle r)
+        {
+            return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+        }
+
+        /// <summary>One key press through the control's key-down path.</summary>
+        public static void Key(Control control, Keys keyData)
+        {
+            Call(control, "OnKeyDown", new KeyEventArgs(keyData));
+            Application.DoEvents();
+        }
+
+        public static void Type(Control control, string text)
+        {
+            foreach (char c in text) Call(control, "OnKeyPress", new KeyPressEventArgs(c));
         }
 
         public static TControl Find<TControl>(Control parent, string name) where TControl : Control

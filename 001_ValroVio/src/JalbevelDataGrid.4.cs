@@ -1297,7 +1297,7 @@ namespace ValroVio
             int newRow = rowHeaderCells.Count;
             NumericCell newHeaderCell = new NumericCell(NumericCellType.RowHeaderCell, rowHeaderReadOnly, val, newRow, 0);
             rowHeaderCells.Add(newHeaderCell);
-            SetRowHeaderCellValue(newRow, 0);
+            SetRowHeaderCellValue(newRow, val);
             // gridColumns is indexed by the column header count, so it must hold a list for every
             // column header cell.
             for (int iColumn = 0; iColumn < columnHeaderCells.Count; iColumn++)

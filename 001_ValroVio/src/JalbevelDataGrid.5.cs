@@ -358,7 +358,7 @@ namespace ValroVio
 
             // The heading is set through SetColumnHeaderCellValue so column heading clamping
             // applies.
-            SetColumnHeaderCellValue(col, 0);
+            SetColumnHeaderCellValue(col, val);
 
             // The column list is appended in step with its header, so gridColumns[col] always
             // matches columnHeaderCells[col].

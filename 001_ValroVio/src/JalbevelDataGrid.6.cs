@@ -836,15 +836,35 @@ namespace ValroVio
 		}
 
 		/// <summary>
-		/// Keys are acted on here. Returning true makes arrows, Tab, Escape and Return reach the
-		/// control instead of moving focus.
+		/// Only answers: returning true makes arrows, Tab, Escape, Return and Backspace reach the
+		/// control instead of moving focus. The keys are acted on in OnKeyDown.
 		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down:
+				case Keys.Tab: case Keys.Escape: case Keys.Return: case Keys.Back:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		/// <summary>
+		/// Keys are acted on here, once per key press.
+		/// </summary>
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			GridKeyDown(e.KeyData);
+		}
+
+		private bool GridKeyDown(Keys keyData)
+		{
 			Keys keyCode;
-			// ModifierKeys is compared for exact equality, so with Shift and Control both held
+			// The modifiers are compared for exact equality, so with Shift and Control both held
 			// neither branch runs and the key gets the unmodified handling.
-			Keys modKey = ModifierKeys;
+			Keys modKey = keyData & Keys.Modifiers;
 
 			// see what modifier keys are pressed first
 			if (modKey == Keys.Shift)
@@ -900,7 +920,6 @@ namespace ValroVio
 						return true;
 					case Keys.D:
 						DecrementSelectedCells();
-						// Ctrl+D and Ctrl+U break out and return the base answer instead of true.
 						break;
 					case Keys.Left:
 						this.cellSize.Width--;

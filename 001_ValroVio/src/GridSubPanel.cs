@@ -14,7 +14,7 @@ namespace ValroVio
   {
     private JalbevelDataGrid dg;
 
-    public GridSubPanel(JalbevelDataGrid dGrid)
+    public GridSubPanel(JalbevelDataGrid dGrid = null)
     {            
       SetStyle(ControlStyles.UserPaint, true);
       SetStyle(ControlStyles.AllPaintingInWmPaint, true);

@@ -11,6 +11,8 @@ namespace MAF_FusionIII
         public readonly TabControl Tabs = new TabControl { Dock = DockStyle.Fill };
         public readonly MenuStrip Menu = new MenuStrip();
         public readonly ValroVio.JalbevelDataGrid SetupGrid = new ValroVio.JalbevelDataGrid { Dock = DockStyle.Fill };
+        /// <summary>The four tables, one a column: the order of FormSelectExportTable's choices.</summary>
+        public readonly CalleLin.JalbevelGrid TableGrid = new CalleLin.JalbevelGrid { Dock = DockStyle.Fill };
         public readonly StripChart.StripChart StripChart = new StripChart.StripChart { Dock = DockStyle.Fill };
 
         public FormMain()
@@ -18,7 +20,15 @@ namespace MAF_FusionIII
             Text = "MAF Fusion III";
             Size = new System.Drawing.Size(1000, 700);
             AddTab("Setup Table", SetupGrid);
+            AddTab("Tables", TableGrid);
             AddTab("Strip Chart", StripChart);
+            TableGrid.Columns = 4;
+            string[] tables = { "MAF Input #1", "MAF Input #2", "MAF Output Frequency", "MAF Output Voltage" };
+            for (int i = 0; i < tables.Length; i++)
+            {
+                TableGrid.GridColumns[i].ColumnFormat = new CalleLin.GridColumnFormat(tables[i], 140, true,
+                    0, i == 2 ? 15000 : 5, false, i == 2 ? 0 : 3);
+            }
 
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
             file.DropDownItems.Add("&Export Table...", null, (s, e) => ExportTable());

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.Timers;
+using ValroVio;
 
 namespace CalleLin
 {
@@ -4930,16 +4931,35 @@ namespace CalleLin
         }
 
         /// <summary>
-        /// This method acts as the key handler. The commands run here, and returning true marks the
-        /// key as input for this control, which stops arrows, Tab, Enter and Escape from being used
-        /// for dialog navigation. The actions therefore run whenever the framework asks about a
-        /// key, not in a KeyDown handler.
+        /// Only answers: returning true marks the key as input for this control, which stops
+        /// arrows, Tab, Enter, Escape and Backspace from being used for dialog navigation. The
+        /// commands run in OnKeyDown, once per key press.
         /// </summary>
         protected override bool IsInputKey(Keys keyData)
         {
-            Keys tempKeyData = System.Windows.Forms.Control.ModifierKeys;
+            switch (keyData & Keys.KeyCode)
+            {
+                case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down:
+                case Keys.Tab: case Keys.Escape: case Keys.Enter: case Keys.Back:
+                    return true;
+            }
+            return base.IsInputKey(keyData);
+        }
 
-            // ModifierKeys is compared for equality. Shift together with Control therefore matches
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            base.OnKeyDown(e);
+            GridKeyDown(e.KeyData);
+        }
+
+        /// <summary>
+        /// The key handler: the commands run here.
+        /// </summary>
+        private bool GridKeyDown(Keys keyData)
+        {
+            Keys tempKeyData = keyData & Keys.Modifiers;
+
+            // The modifiers are compared for equality. Shift together with Control therefore matches
             // neither branch, and the key is handled as unmodified below. With Shift alone, arrows
             // grow the range from cellSelectStart to the key cursor instead of moving a single
             // cell.

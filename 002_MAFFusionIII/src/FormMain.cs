@@ -13,6 +13,8 @@ namespace MAF_FusionIII
         public readonly ValroVio.JalbevelDataGrid SetupGrid = new ValroVio.JalbevelDataGrid { Dock = DockStyle.Fill };
         /// <summary>The four tables, one a column: the order of FormSelectExportTable's choices.</summary>
         public readonly CalleLin.JalbevelGrid TableGrid = new CalleLin.JalbevelGrid { Dock = DockStyle.Fill };
+        public readonly DataChartControl.DataChart DataChart = new DataChartControl.DataChart { Dock = DockStyle.Fill };
+        public readonly FenvaRix.FenvaRix Curve = new FenvaRix.FenvaRix { Dock = DockStyle.Fill };
         public readonly StripChart.StripChart StripChart = new StripChart.StripChart { Dock = DockStyle.Fill };
 
         public FormMain()
@@ -21,7 +23,9 @@ namespace MAF_FusionIII
             Size = new System.Drawing.Size(1000, 700);
             AddTab("Setup Table", SetupGrid);
             AddTab("Tables", TableGrid);
+            AddTab("Data Log", DataChart);
             AddTab("Strip Chart", StripChart);
+            AddTab("Curve", Curve);
             TableGrid.Columns = 4;
             string[] tables = { "MAF Input #1", "MAF Input #2", "MAF Output Frequency", "MAF Output Voltage" };
             for (int i = 0; i < tables.Length; i++)

@@ -821,14 +821,33 @@ namespace DataChartControl
 		}
 
 		/// <summary>
-		/// Keyboard handling lives here instead of in OnKeyDown so that arrow keys reach the
-		/// control instead of moving focus. The cursor moves or zoom happens during this query. A
-		/// modifier branch applies only when that single modifier is held. Keys that return true
-		/// without an action are only claimed as input keys.
+		/// Only answers: arrows, Escape, Enter, Home and End reach the control instead of moving
+		/// focus. The keys are acted on in OnKeyDown, once per key press.
 		/// </summary>
 		protected override bool IsInputKey(Keys keyData)
 		{
-			Keys modKey = Control.ModifierKeys;
+			switch (keyData & Keys.KeyCode)
+			{
+				case Keys.Left: case Keys.Right: case Keys.Up: case Keys.Down:
+				case Keys.Escape: case Keys.Enter: case Keys.Home: case Keys.End:
+					return true;
+			}
+			return base.IsInputKey(keyData);
+		}
+
+		protected override void OnKeyDown(KeyEventArgs e)
+		{
+			base.OnKeyDown(e);
+			ChartKeyDown(e.KeyData);
+		}
+
+		/// <summary>
+		/// The cursor moves and zooms happen here. A modifier branch applies only when that single
+		/// modifier is held.
+		/// </summary>
+		private bool ChartKeyDown(Keys keyData)
+		{
+			Keys modKey = keyData & Keys.Modifiers;
 
 			if (modKey == Keys.Shift)
 			{

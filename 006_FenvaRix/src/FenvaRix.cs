@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
+using DataChartControl;
 
 namespace FenvaRix
 {
@@ -12,7 +13,7 @@ namespace FenvaRix
         /// Created once and exposed read-only. The Y-axis properties read and write its limits,
         /// tick and decimal places.
         /// </summary>
-        FenvaRixObject _Chart = new FenvaRixObject("Chart");
+        ChartObject _Chart = new ChartObject("Chart");
 
         Font _TickFont = new Font("Microsoft Sans Serif", 9, FontStyle.Regular);
 
@@ -89,7 +90,7 @@ namespace FenvaRix
 
         [Category("Chart")]
         [Description("Chart object")]
-        public FenvaRixObject Chart
+        public ChartObject Chart
         {
             get { return _Chart; }
         }
@@ -261,7 +262,13 @@ namespace FenvaRix
         public int DecimalPlaceAxisY
         {
             get { return _Chart.YTickDecimalPlaces; }
-            set { _Chart.YTickDecimalPlaces = value; Invalidate(); }
+            set
+            {
+                // Clamped to 0..10 like the X axis; the Y labels are written with YTickFormat.
+                _Chart.YTickDecimalPlaces = Math.Max(0, Math.Min(10, value));
+                _Chart.YTickFormat = "0." + new string('0', _Chart.YTickDecimalPlaces);
+                Invalidate();
+            }
         }
 
         [Category("Y-Axis")]
@@ -731,7 +738,7 @@ namespace FenvaRix
         /// X positions use this control's plot range even when chart is another object; only the Y
         /// limits come from chart.
         /// </summary>
-        public void DrawLines(Graphics g, FenvaRixObject chart, RectangleF rectChart)
+        public void DrawLines(Graphics g, ChartObject chart, RectangleF rectChart)
         {
             // Set graphics clip to keep data line drawing inside chart area
             GraphicsContainer oldContainer = g.BeginContainer();
@@ -740,7 +747,7 @@ namespace FenvaRix
             g.SetClip(rectChart);
 
             // loop each data series
-            foreach (FenvaRixDataSeries cl in chart.ChartData.DataSeriesList)
+            foreach (DataSeries cl in chart.ChartData.DataSeriesList)
             {
                 // Line visible check
                 if (cl.LineStyle.IsVisible)

@@ -12,7 +12,7 @@ namespace MafFusion.Tests
     /// <summary>DataChart and FenvaRix as the program's window hosts them.</summary>
     public class ChartTests : IDisposable
     {
-        readonly FormMain main = new FormMain();
+        readonly FormMain main = Gui.NewMain();
         readonly DataChart chart;
         readonly ChartObject first, second;
 

@@ -14,7 +14,7 @@ namespace MafFusion.Tests
     /// <summary>The setup table, JalbevelDataGrid, as the program's window hosts it.</summary>
     public class DataGridTests : IDisposable
     {
-        readonly FormMain main = new FormMain();
+        readonly FormMain main = Gui.NewMain();
         readonly JalbevelDataGrid grid;
 
         public DataGridTests()

@@ -129,6 +129,12 @@ namespace MafFusion.Tests
             return (TControl)parent.Controls.Find(name, true).Single();
         }
 
+        /// <summary>The program's window, with its documents folder in a new temporary folder.</summary>
+        public static MAF_FusionIII.FormMain NewMain()
+        {
+            return new MAF_FusionIII.FormMain(System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString()));
+        }
+
         /// <summary>A form that hosts control, shown so that it is laid out and paints.</summary>
         public static Form Host(Control control)
         {

@@ -9,7 +9,7 @@ namespace MafFusion.Tests
         [Fact]
         public void ExportTableGivesTheCheckedTableOnAcceptAndNoneOnCancel()
         {
-            using (FormMain main = new FormMain())
+            using (FormMain main = Gui.NewMain())
             {
                 Gui.WhenShown<FormSelectExportTable>(f =>
                 {

@@ -12,7 +12,7 @@ namespace MafFusion.Tests
     /// <summary>The second grid, CalleLin's JalbevelGrid, as the program's window hosts it.</summary>
     public class TableGridTests : IDisposable
     {
-        readonly FormMain main = new FormMain();
+        readonly FormMain main = Gui.NewMain();
         readonly JalbevelGrid grid;
 
         public TableGridTests()

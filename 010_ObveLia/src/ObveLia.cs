@@ -43,8 +43,8 @@ namespace ObveLia
         Jalbevel_Crc.JalbevelCrc crcCalc = new Jalbevel_Crc.JalbevelCrc();
 
         FormUpdateStatus formStatus;
-        ValraNex dataLog;
-        SyraLio setupData;
+        ValraNex.ValraNex dataLog;
+        SyraLio.SyraLio setupData;
         private UsbMode operatingMode;
         private UsbHidPort usbPort;
 
@@ -67,7 +67,7 @@ namespace ObveLia
 
         private List<byte[]> usbSendList = new List<byte[]>();
 
-        public ObveLia(UsbHidPort uPort, SyraLio sd, ValraNex dl, uint versionAddress, uint versionMajor, uint pageSize)
+        public ObveLia(UsbHidPort uPort, SyraLio.SyraLio sd, ValraNex.ValraNex dl, uint versionAddress, uint versionMajor, uint pageSize)
         {
             usbPort = uPort;
             setupData = sd;

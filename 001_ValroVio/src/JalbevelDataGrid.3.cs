@@ -245,6 +245,10 @@ namespace ValroVio
                                                     // testing of grid cells depends on at least one
                                                     // paint having run since the layout changed.
                                                     numericCell.MouseHitArea = cellHitArea;
+                                                    // New grid limits become each cell's colour
+                                                    // scale while their flags are set.
+                                                    if (setNewCellMinimumValue) numericCell.ScaledMinimum = cellMinimumValue;
+                                                    if (setNewCellMaximumValue) numericCell.ScaledMaximum = cellMaximumValue;
                                                     string cellValueString;
                                                     if (numericCell.Editing)
                                                     {
@@ -777,12 +781,12 @@ namespace ValroVio
 
         private double GetColorFactor(decimal currentValue, decimal min, decimal Max)
         {
-            if ((min == 0) && (maximumNumberOfColumns == 0))
+            if (min == Max)
             {
                 return 0;
             }
             // The value is placed linearly between the bounds, e.g. 15 between 10 and 20 gives
-            // 0.5. Equal bounds make this decimal division throw DivideByZeroException.
+            // 0.5.
             decimal colorFactor = (currentValue - min) / (Max - min);
             return (double)colorFactor;
         }

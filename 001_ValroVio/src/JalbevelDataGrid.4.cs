@@ -46,23 +46,21 @@ namespace ValroVio
             chart3d.C3Axes.ZMax = (float)(cellMinimumValue + diff);
             chart3d.C3DataSeries.XDataMin = xMin;
             chart3d.C3DataSeries.YDataMin = yMin;
-            // The span is divided by the cell count. With headers 0 to 100 over 10 columns,
-            // XSpacing is 10 and x runs 0, 10, ... 100.
-            chart3d.C3DataSeries.XSpacing = (xMax - xMin) / columns;
-            chart3d.C3DataSeries.YSpacing = (yMax - yMin) / rows;
-            // The vertex grid is one larger than the cell grid in each direction, so the last
-            // vertex lands on xMax and yMax.
-            chart3d.C3DataSeries.XNumber = columns + 1;
-            chart3d.C3DataSeries.YNumber = rows + 1;
+            // The span is divided by the gaps between the cells. With headers 0 to 90 over 10
+            // columns, XSpacing is 10.
+            chart3d.C3DataSeries.XSpacing = (xMax - xMin) / (columns - 1);
+            chart3d.C3DataSeries.YSpacing = (yMax - yMin) / (rows - 1);
+            // One vertex per cell, at its column and row header values.
+            chart3d.C3DataSeries.XNumber = columns;
+            chart3d.C3DataSeries.YNumber = rows;
             Point3[,] points = new Point3[chart3d.C3DataSeries.XNumber, chart3d.C3DataSeries.YNumber];
             for (int i = 0; i < chart3d.C3DataSeries.XNumber; i++)
             {
                 for (int j = 0; j < chart3d.C3DataSeries.YNumber; j++)
                 {
-                    float x = chart3d.C3DataSeries.XDataMin + i * chart3d.C3DataSeries.XSpacing;
-                    float y = chart3d.C3DataSeries.YDataMin + j * chart3d.C3DataSeries.YSpacing;
-                    // i is the column and j the row. Indices past the stored cells read as 0
-                    // through GetCellValue.
+                    float x = (float)GetColumnHeaderCellValue(i);
+                    float y = (float)GetRowHeaderCellValue(j);
+                    // i is the column and j the row.
                     float z = (float)GetCellValue(new System.Drawing.Point(i, j));
                     points[i, j] = new Point3(x, y, z, 1.0f);
                 }

@@ -18,7 +18,7 @@ namespace ValroVio
         {
             // Invalid positions and non-positive counts return before the undo snapshot, leaving
             // the grid and the history unchanged.
-            if (rowPosition < 0 || rowPosition > rowHeaderCells.Count)
+            if (rowPosition < 0 || rowPosition >= rowHeaderCells.Count)
             {
                 return;
             }
@@ -78,7 +78,7 @@ namespace ValroVio
 
         public void RowDuplicate(int rowPosition, int numberToDuplicate)
         {
-            if (rowPosition < 0 || rowPosition > rowHeaderCells.Count)
+            if (rowPosition < 0 || rowPosition >= rowHeaderCells.Count)
             {
                 return;
             }
@@ -378,7 +378,7 @@ namespace ValroVio
 
         public void ColumnDelete(int columnPosition, int numberToRemove)
         {
-            if (columnPosition < 0 || columnPosition > columnHeaderCells.Count)
+            if (columnPosition < 0 || columnPosition >= columnHeaderCells.Count)
             {
                 return;
             }
@@ -420,7 +420,7 @@ namespace ValroVio
 
         public void ColumnInsert(int columnPosition, int numberToInsert)
         {
-            if (columnPosition < 0 || columnPosition > columnHeaderCells.Count)
+            if (columnPosition < 0 || columnPosition >= columnHeaderCells.Count)
             {
                 return;
             }
@@ -474,7 +474,7 @@ namespace ValroVio
 
         public void ColumnDuplicate(int columnPosition, int numberToDuplicate)
         {
-            if (columnPosition < 0 || columnPosition > columnHeaderCells.Count)
+            if (columnPosition < 0 || columnPosition >= columnHeaderCells.Count)
             {
                 return;
             }

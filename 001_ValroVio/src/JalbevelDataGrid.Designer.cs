@@ -520,11 +520,11 @@ namespace ValroVio
         {
             mouseDown.X = e.Location.X;
             mouseDown.Y = e.Location.Y;
-            cellKeySelect.X = -1;
-            cellKeySelect.Y = -1;
 
             if (e.Button == MouseButtons.Left)
             {
+                cellKeySelect.X = -1;
+                cellKeySelect.Y = -1;
                 DeselectEntireGrid();
                 for (int i = 0; i < gridColumns.Count; i++)
                 {

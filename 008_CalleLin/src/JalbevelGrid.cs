@@ -1169,8 +1169,8 @@ namespace CalleLin
 												else if ((gc.CellSortError) && (this.columnHeaderCheckAscending))
 												{
 													e.Graphics.FillRectangle(errorBackgroundBrush, paintRectangle);
-													string strText = gc.Value.ToString(this.stringRowHeaderCellFormat);
-													e.Graphics.DrawString(strText, rowHeaderFont, errorTextBrush, paintRectangle, this.stringFormatCell);
+													string strText = gc.Value.ToString(this.stringColumnHeaderCellFormat);
+													e.Graphics.DrawString(strText, columnHeaderFont, errorTextBrush, paintRectangle, this.stringFormatCell);
 												}
 												else
 												{
@@ -1710,12 +1710,11 @@ namespace CalleLin
 		/// Returns where currentValue sits between the two bounds as the fraction (currentValue −
 		/// min) / (Max − min). The result lies in 0..1 only when the value lies between the bounds.
 		/// The clamp earlier in the cell paint provides that when CellCheckMinMax is on and the
-		/// minimum is not above the maximum. Equal bounds make the decimal divisor zero, and
-		/// decimal division then throws DivideByZeroException.
+		/// minimum is not above the maximum. Equal bounds give 0.
 		/// </summary>
 		private double GetColorFactor(decimal currentValue, decimal min, decimal Max)
 		{
-			if ((min == 0) && (maximumNumberOfColumns == 0))
+			if (min == Max)
 				return 0;
 
 			decimal factorAll = (currentValue - min) / (Max - min);
@@ -2389,7 +2388,7 @@ namespace CalleLin
 
             GridCell gc = gridColumns[gridPoint.X].NumericCellList[gridPoint.Y];
             UpdateCellValue(gc, val);
-            gridPanel.Invalidate();
+            InvalidateAllPanels();
         }
 
         /// <summary>
@@ -2709,7 +2708,7 @@ namespace CalleLin
             // Raises OnGridChange even when the value is unchanged. With RowHeaderAutoFill on, the
             // next paint replaces the value with the row number.
             this.rowHeaderCells[rowIndex].Value = val;
-            gridPanel.Invalidate();
+            InvalidateAllPanels();
 
             if (OnGridChange != null)
                 GridChange(new EventArgs());
@@ -2975,7 +2974,7 @@ namespace CalleLin
                 return;
 
             columnHeaderCells[colIndex].Value = val;
-            gridPanel.Invalidate();
+            InvalidateAllPanels();
 
             if (OnGridChange != null)
                 GridChange(new EventArgs());
@@ -5301,7 +5300,7 @@ namespace CalleLin
                         }
                         else if (i > cellSelectStart.X)
                         {
-                            for (int j = 1; j < columnHeaderCells.Count; j++)
+                            for (int j = 0; j < columnHeaderCells.Count; j++)
                             {
                                 GridCell gcTemp = columnHeaderCells[j];
                                 if ((j >= cellSelectStart.X) && (j <= i))

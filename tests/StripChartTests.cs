@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
 using Xunit;
 
 namespace MafFusion.Tests
@@ -25,6 +27,72 @@ namespace MafFusion.Tests
                 scrolls.Clear();
                 chart.ScrollStripChart(2);
                 Assert.Empty(scrolls);
+            }
+        }
+
+        static Bitmap Draw(StripChart.StripChart chart)
+        {
+            Bitmap bitmap = new Bitmap(chart.Width, chart.Height);
+            chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
+            return bitmap;
+        }
+
+        static bool IsRed(Color c)
+        {
+            return c.R > 200 && c.G < 90 && c.B < 90;
+        }
+
+        static bool IsGrey(Color c)
+        {
+            return c.R == c.G && c.G == c.B && c.R > 90 && c.R < 170;
+        }
+
+        [Fact]
+        public void ASampleIsDrawnAtItsValueBetweenTheAxisLimits()
+        {
+            StripChart.StripChart chart = new StripChart.StripChart
+            {
+                AxisMinimumY = 40, AxisMaximumY = 60, TickCountAxisY = 2, NumberOfElements = 10, EnableSeries2 = false
+            };
+            using (Gui.Host(chart))
+            {
+                for (int i = 0; i < 5; i++) chart.AddPointSeries1(0, 50);
+                using (Bitmap bitmap = Draw(chart))
+                {
+                    // The dashed grey tick lines stand at 50 and 60 (right, where nothing is plotted);
+                    // the red line must lie on the one at 50.
+                    int x = bitmap.Width / 8, right = bitmap.Width * 3 / 4;
+                    List<int> grey = new List<int>(), red = new List<int>();
+                    for (int y = 0; y < bitmap.Height - 40; y++)
+                    {
+                        if (Enumerable.Range(right, 100).Count(i => IsGrey(bitmap.GetPixel(i, y))) > 20) grey.Add(y);
+                        if (IsRed(bitmap.GetPixel(x, y))) red.Add(y);
+                    }
+                    Assert.NotEmpty(red);
+                    Assert.InRange(red.Average(), grey.Max() - 2, grey.Max() + 2);
+                }
+            }
+        }
+
+        [Fact]
+        public void ScrolledBackNothingIsDrawnRightOfTheGrid()
+        {
+            StripChart.StripChart chart = new StripChart.StripChart { NumberOfElements = 10, EnableSeries2 = false };
+            using (Gui.Host(chart))
+            {
+                for (int i = 0; i < 30; i++) chart.AddPointSeries1(0, 50);
+                chart.ScrollStripChart(0);
+                using (Bitmap bitmap = Draw(chart))
+                {
+                    int gridEnd = 0, redEnd = 0;
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        if (Enumerable.Range(0, bitmap.Height - 40).Count(j => IsGrey(bitmap.GetPixel(x, j))) > 40) gridEnd = x;
+                        for (int j = 0; j < bitmap.Height; j++) if (IsRed(bitmap.GetPixel(x, j))) redEnd = x;
+                    }
+                    Assert.True(redEnd > 0);
+                    Assert.InRange(redEnd, 0, gridEnd + 2);
+                }
             }
         }
     }

@@ -1105,8 +1105,8 @@ namespace StripChart{
             #region Plot series 1
             // Calculate the series pixel increments
             xSeriesIncrement = ((float)(gridEndX - gridStartX)) / ((float)numberOfElements);
-            // Pixels per Y unit; Y values are multiplied by this and measured up from the bottom
-            // line without subtracting AxisMinimumY.
+            // Pixels per Y unit; Y values above AxisMinimumY are multiplied by this and measured
+            // up from the bottom line.
             ySeriesIncrement = (float)((gridEndY - strYMaxSize.Height / 2) - gridStartY) / (float)(Math.Abs(axisMaximumY - axisMinimumY));
             if (series1.Count > 0)
             {
@@ -1114,15 +1114,15 @@ namespace StripChart{
                 var xAxisObserver = 1;
                 // Index seriesStartPtr is the leftmost visible point, drawn at the grid's left
                 // edge.
-                var startY = gridEndY - series1[seriesStartPtr].Y * ySeriesIncrement;
+                var startY = gridEndY - (series1[seriesStartPtr].Y - (float)axisMinimumY) * ySeriesIncrement;
                 var startX = gridStartX;
-                // Every point after the start is drawn, xSeriesIncrement apart; the window keeps
-                // numberOfElements + 1 points, so the last one lands at the right edge.
-                for (i = seriesStartPtr; i < (series1.Count - 1); i++)
+                // The window's points after the start are drawn, xSeriesIncrement apart; the window
+                // keeps numberOfElements + 1 points, so the last one lands at the right edge.
+                for (i = seriesStartPtr; i < Math.Min(series1.Count - 1, seriesStartPtr + numberOfElements); i++)
                 {
                     var p = series1[i + 1];
                     var endX = (float)gridStartX + (float)xAxisObserver * xSeriesIncrement;
-                    var endY = gridEndY - p.Y * ySeriesIncrement;
+                    var endY = gridEndY - (p.Y - (float)axisMinimumY) * ySeriesIncrement;
                     graph.DrawLine(penSeries1, startX, startY, endX, endY);
                     // Advance the point pointer.
                     startX = endX;
@@ -1138,13 +1138,13 @@ namespace StripChart{
                 var counter = 0;
                 // Series 2 is indexed from series 1's start pointer, so it must hold at least that
                 // many points.
-                var startY = gridEndY - series2[seriesStartPtr].Y * ySeriesIncrement;
+                var startY = gridEndY - (series2[seriesStartPtr].Y - (float)axisMinimumY) * ySeriesIncrement;
                 var startX = gridStartX;
-                for (i = seriesStartPtr; i < (series2.Count - 1); i++)
+                for (i = seriesStartPtr; i < Math.Min(series2.Count - 1, seriesStartPtr + numberOfElements); i++)
                 {
                     var p = series2[i + 1];
                     var endX = (float)gridStartX + (float)(counter + 1) * xSeriesIncrement;
-                    var endY = gridEndY - p.Y * ySeriesIncrement;
+                    var endY = gridEndY - (p.Y - (float)axisMinimumY) * ySeriesIncrement;
                     graph.DrawLine(penSeries2, startX, startY, endX, endY);
                     // Advance the point pointer.
                     startX = endX;

@@ -126,6 +126,38 @@ namespace MafFusion.Tests
         }
 
         [Fact]
+        public void TheScrollBarMovesTheZoomedWindow()
+        {
+            Gui.Field<Button>(chart, "buttonZoomIn").PerformClick();
+            HScrollBar bar = Gui.Field<HScrollBar>(chart, "hScrollBar");
+            bar.Value = bar.Minimum;
+            chart.Refresh();
+            Assert.Equal(0f, Plot("plotMinX"), 2);
+            bar.Value = bar.Maximum;
+            chart.Refresh();
+            Assert.Equal(10f, Plot("plotMaxX"), 2);
+        }
+
+        [Fact]
+        public void ATitleClickDisablesAndEnablesItsChartAndTheBorderResizesTheTitleArea()
+        {
+            chart.Refresh();
+            Gui.Click(chart, Gui.Centre(second.RectTitleHitTest));
+            Assert.False(second.ChartEnabled);
+            Gui.Click(chart, Gui.Centre(second.RectTitleHitTest));
+            Assert.True(second.ChartEnabled);
+            Assert.True(second.Selected);
+            Assert.False(first.Selected);
+
+            int height = chart.HeightTitleArea;
+            Point border = Gui.Centre(first.RectChartHeightTest);
+            Gui.Call(chart, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, border.X, border.Y, 0));
+            Gui.Call(chart, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, border.X, border.Y + 20, 0));
+            Gui.Call(chart, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, border.X, border.Y + 20, 0));
+            Assert.Equal(height + 20, chart.HeightTitleArea);
+        }
+
+        [Fact]
         public void FenvaRixDrawsASeriesInsideItsAxesWithTheYDecimals()
         {
             FenvaRix.FenvaRix curve = main.Curve;

@@ -183,5 +183,45 @@ namespace MafFusion.Tests
             Assert.True(grid.ScaledBackColor);
             Directory.Delete(folder, true);
         }
+
+        [Fact]
+        public void MathsActOnTheSelectionMadeWithShiftArrows()
+        {
+            ClickCell(1, 1);
+            Gui.Key(grid, Keys.Shift | Keys.Right);
+            Gui.Key(grid, Keys.Shift | Keys.Down);
+            Assert.Equal(4, grid.SelectedCells.Count);
+            Gui.Field<NumericUpDown>(grid, "numericUpDownGridMath").Value = 3;
+            Gui.Field<Button>(grid, "buttonAdd").PerformClick();
+            Gui.Key(grid, Keys.Control | Keys.U);
+            Assert.Equal(4m, grid.GetCellValue(new Point(2, 2)));
+            Gui.Field<Button>(grid, "buttonSubtract").PerformClick();
+            Assert.Equal(1m, grid.GetCellValue(new Point(1, 2)));
+            Gui.Field<Button>(grid, "buttonEqual").PerformClick();
+            Assert.Equal(3m, grid.GetCellValue(new Point(1, 1)));
+            Assert.Equal(0m, grid.GetCellValue(new Point(3, 3)));
+        }
+
+        [Fact]
+        public void AColumnHeaderSelectsItsColumnAndTheCornerTheWholeGrid()
+        {
+            List<NumericCell> headers = Gui.Field<List<NumericCell>>(grid, "columnHeaderCells");
+            Gui.Click(Gui.Field<GridSubPanel>(grid, "panelGridColumnHeader"), Gui.Centre(headers[2].MouseHitArea));
+            Assert.Equal(grid.Rows, grid.SelectedCells.Count);
+            Assert.True(grid.SelectedCells.All(c => c.Column == 2));
+            GridSubPanel corner = Gui.Field<GridSubPanel>(grid, "panelGridHeader");
+            Gui.Click(corner, new Point(corner.Width / 2, corner.Height / 2));
+            Assert.Equal(grid.Rows * grid.Columns, grid.SelectedCells.Count);
+        }
+
+        [Fact]
+        public void CtrlArrowsResizeTheCellsOneStepAPress()
+        {
+            Size size = grid.CellSize;
+            ClickCell(0, 0);
+            Gui.Key(grid, Keys.Control | Keys.Right);
+            Gui.Key(grid, Keys.Control | Keys.Down);
+            Assert.Equal(new Size(size.Width + 1, size.Height + 1), grid.CellSize);
+        }
     }
 }

@@ -95,5 +95,24 @@ namespace MafFusion.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TheCursorIsDraggedAndReportsItsPosition()
+        {
+            StripChart.StripChart chart = new StripChart.StripChart { NumberOfElements = 10, EnableCursor = true };
+            List<int> positions = new List<int>();
+            chart.CursorPositionChanged += (s, e) => positions.Add(e.CursorPosition);
+            using (Gui.Host(chart))
+            {
+                chart.Refresh();
+                RectangleF grid = Gui.Field<RectangleF>(chart, "rectangleGrid");
+                Point cursor = Point.Round(Gui.Field<RectangleF>(chart, "rectangleCursorHit").Location + new SizeF(1, 10));
+                Gui.Call(chart, "OnMouseDown", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, cursor.X, cursor.Y, 0));
+                int x = (int)(grid.X + grid.Width * 0.8f) + 1;
+                Gui.Call(chart, "OnMouseMove", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 0, x, cursor.Y, 0));
+                Gui.Call(chart, "OnMouseUp", new System.Windows.Forms.MouseEventArgs(System.Windows.Forms.MouseButtons.Left, 1, x, cursor.Y, 0));
+                Assert.Equal(8, positions.Last());
+            }
+        }
     }
 }

@@ -64,6 +64,9 @@ namespace Spire.PdfViewer.Forms
             {
                 float size = (float)word.Letters.Max(l => l.PointSize) * scale;
                 if (size <= 0) continue;
+                // The screen font is narrowed to the word's own width on the page.
+                float width = e.Graphics.MeasureString(word.Text, Font, PointF.Empty, StringFormat.GenericTypographic).Width * size / Font.Size;
+                if (width > word.BoundingBox.Width * scale && width > 0) size *= (float)word.BoundingBox.Width * scale / width;
                 using (Font font = new Font(FontFamily.GenericSansSerif, size, GraphicsUnit.Pixel))
                 {
                     // PDF coordinates run upwards from the page's bottom left corner.

@@ -77,7 +77,7 @@ namespace MafFusion.Tests
 
             // Unchanged since the load: no question, and CheckForUserDataSave stays quiet too.
             setup.CheckForUserDataSave();
-            Assert.Equal(1, asked.Count);
+            Assert.Single(asked);
             Directory.Delete(folder, true);
         }
 

@@ -99,26 +99,32 @@ namespace JalbevelSurfaceChartControl
                                 Project(xs[other & 1], ys[(other >> 1) & 1], zs[other >> 2], out depth));
                         }
             }
-            // Each cell of the mesh is a quadrilateral; the farthest are drawn first.
-            List<KeyValuePair<float, Point3[]>> quads = new List<KeyValuePair<float, Point3[]>>();
+            // Each cell of the mesh is a quadrilateral, projected once: its depth (the sum of its
+            // corners'), its mean height and its corners on screen. The farthest are drawn first.
+            List<Tuple<float, float, PointF[]>> quads = new List<Tuple<float, float, PointF[]>>();
             for (int i = 0; i + 1 < points.GetLength(0); i++)
                 for (int j = 0; j + 1 < points.GetLength(1); j++)
                 {
                     Point3[] quad = { points[i, j], points[i + 1, j], points[i + 1, j + 1], points[i, j + 1] };
                     if (Array.IndexOf(quad, null) >= 0) continue;
-                    float sum = 0;
-                    foreach (Point3 p in quad) { Project(p.X, p.Y, p.Z, out depth); sum += depth; }
-                    quads.Add(new KeyValuePair<float, Point3[]>(sum, quad));
+                    float sum = 0, height = 0;
+                    PointF[] corners = new PointF[4];
+                    for (int k = 0; k < 4; k++)
+                    {
+                        corners[k] = Project(quad[k].X, quad[k].Y, quad[k].Z, out depth);
+                        sum += depth;
+                        height += quad[k].Z / 4;
+                    }
+                    quads.Add(Tuple.Create(sum, height, corners));
                 }
-            quads.Sort((a, b) => a.Key.CompareTo(b.Key));
-            foreach (KeyValuePair<float, Point3[]> quad in quads)
+            quads.Sort((a, b) => a.Item1.CompareTo(b.Item1));
+            foreach (Tuple<float, float, PointF[]> quad in quads)
             {
-                PointF[] corners = Array.ConvertAll(quad.Value, p => Project(p.X, p.Y, p.Z, out depth));
-                using (SolidBrush fill = new SolidBrush(HeightColor((quad.Value[0].Z + quad.Value[1].Z + quad.Value[2].Z + quad.Value[3].Z) / 4)))
+                using (SolidBrush fill = new SolidBrush(HeightColor(quad.Item2)))
                 {
-                    g.FillPolygon(fill, corners);
+                    g.FillPolygon(fill, quad.Item3);
                 }
-                g.DrawPolygon(Pens.Black, corners);
+                g.DrawPolygon(Pens.Black, quad.Item3);
             }
             if (showBorder)
             {

@@ -171,12 +171,6 @@ namespace MafFusion.Tests
             curve.Chart.ChartData.DataSeriesList.Add(series);
             Application.DoEvents();
 
-            Func<Bitmap> draw = () =>
-            {
-                Bitmap bitmap = new Bitmap(curve.Width, curve.Height);
-                curve.DrawToBitmap(bitmap, new Rectangle(Point.Empty, curve.Size));
-                return bitmap;
-            };
             // The Y labels are the dark pixels left of the plot: more digits, more ink.
             Func<Bitmap, int> labelInk = b =>
             {
@@ -188,9 +182,9 @@ namespace MafFusion.Tests
             };
             curve.DecimalPlaceAxisY = 0;
             int plainInk;
-            using (Bitmap plain = draw()) plainInk = labelInk(plain);
+            using (Bitmap plain = Gui.Draw(curve)) plainInk = labelInk(plain);
             curve.DecimalPlaceAxisY = 3;
-            using (Bitmap bitmap = draw())
+            using (Bitmap bitmap = Gui.Draw(curve))
             {
                 Assert.True(labelInk(bitmap) > plainInk + 20, labelInk(bitmap) + " vs " + plainInk);
                 int red = 0;

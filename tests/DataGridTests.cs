@@ -121,9 +121,8 @@ namespace MafFusion.Tests
             Assert.True(chart.Visible);
             Assert.Contains(chart.C3DataSeries.PointArray.Cast<Point3>(), p => p.Z == 9f);
 
-            using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
+            using (Bitmap bitmap = Gui.Draw(chart))
             {
-                chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
                 Color background = bitmap.GetPixel(1, 1);
                 int drawn = 0;
                 for (int x = 0; x < bitmap.Width; x += 2)
@@ -144,9 +143,8 @@ namespace MafFusion.Tests
             Control viewer = Gui.Find<Control>(help, "pdfDocumentViewer1");
             Func<string> page = () =>
             {
-                using (Bitmap bitmap = new Bitmap(viewer.Width, viewer.Height))
+                using (Bitmap bitmap = Gui.Draw(viewer))
                 {
-                    viewer.DrawToBitmap(bitmap, new Rectangle(Point.Empty, viewer.Size));
                     using (MemoryStream stream = new MemoryStream())
                     {
                         bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);

@@ -27,13 +27,6 @@ namespace MafFusion.Tests
             main.Dispose();
         }
 
-        static Bitmap Draw(Control control)
-        {
-            Bitmap bitmap = new Bitmap(control.Width, control.Height);
-            control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
-            return bitmap;
-        }
-
         static Color Inside(Bitmap bitmap, Rectangle cell)
         {
             return bitmap.GetPixel(cell.X + 3, cell.Y + 3);
@@ -62,7 +55,7 @@ namespace MafFusion.Tests
             grid.SetCellValue(new Point(1, 0), 50m);
             GridSubPanel cells = Gui.Field<GridSubPanel>(grid, "panelGridCells");
             cells.Refresh();
-            using (Bitmap bitmap = Draw(cells))
+            using (Bitmap bitmap = Gui.Draw(cells))
             {
                 Assert.Equal(Inside(bitmap, grid.GridColumns[1].NumericCellList[0].MouseHitArea),
                     Inside(bitmap, grid.GridColumns[0].NumericCellList[0].MouseHitArea));
@@ -113,7 +106,7 @@ namespace MafFusion.Tests
             NumericCell flat = grid.GridColumns[0].NumericCellList[0];
             flat.ScaledMinimum = flat.ScaledMaximum = 5;
             GridSubPanel cells = Gui.Field<GridSubPanel>(grid, "panelGridCells");
-            using (Bitmap bitmap = Draw(cells))
+            using (Bitmap bitmap = Gui.Draw(cells))
             {
                 Assert.NotEqual(grid.CellBackcolor.ToArgb(), Inside(bitmap, grid.GridColumns[9].NumericCellList[9].MouseHitArea).ToArgb());
             }
@@ -182,7 +175,7 @@ namespace MafFusion.Tests
             {
                 headers.Refresh();
                 GridCell error = Gui.Field<List<GridCell>>(grid, "columnHeaderCells").First(c => c.CellSortError);
-                using (Bitmap bitmap = Draw(headers))
+                using (Bitmap bitmap = Gui.Draw(headers))
                 {
                     Rectangle r = error.MouseHitArea;
                     Color background = Inside(bitmap, r);

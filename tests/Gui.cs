@@ -129,6 +129,14 @@ namespace MafFusion.Tests
             return (TControl)parent.Controls.Find(name, true).Single();
         }
 
+        /// <summary>The control as it paints, on a bitmap.</summary>
+        public static Bitmap Draw(Control control)
+        {
+            Bitmap bitmap = new Bitmap(control.Width, control.Height);
+            control.DrawToBitmap(bitmap, new Rectangle(Point.Empty, control.Size));
+            return bitmap;
+        }
+
         /// <summary>The program's window, with its documents folder in a new temporary folder.</summary>
         public static MAF_FusionIII.FormMain NewMain()
         {

@@ -30,13 +30,6 @@ namespace MafFusion.Tests
             }
         }
 
-        static Bitmap Draw(StripChart.StripChart chart)
-        {
-            Bitmap bitmap = new Bitmap(chart.Width, chart.Height);
-            chart.DrawToBitmap(bitmap, new Rectangle(Point.Empty, chart.Size));
-            return bitmap;
-        }
-
         static bool IsRed(Color c)
         {
             return c.R > 200 && c.G < 90 && c.B < 90;
@@ -57,7 +50,7 @@ namespace MafFusion.Tests
             using (Gui.Host(chart))
             {
                 for (int i = 0; i < 5; i++) chart.AddPointSeries1(0, 50);
-                using (Bitmap bitmap = Draw(chart))
+                using (Bitmap bitmap = Gui.Draw(chart))
                 {
                     // The dashed grey tick lines stand at 50 and 60 (right, where nothing is plotted);
                     // the red line must lie on the one at 50.
@@ -82,7 +75,7 @@ namespace MafFusion.Tests
             {
                 for (int i = 0; i < 30; i++) chart.AddPointSeries1(0, 50);
                 chart.ScrollStripChart(0);
-                using (Bitmap bitmap = Draw(chart))
+                using (Bitmap bitmap = Gui.Draw(chart))
                 {
                     int gridEnd = 0, redEnd = 0;
                     for (int x = 0; x < bitmap.Width; x++)

@@ -96,6 +96,9 @@ namespace MafFusion.Tests
             DataChartControl.ChartObject input = Gui.Field<DataChartControl.ChartObject>(main, "logInput");
             Assert.Equal(50, input.ChartData.DataSeriesList[0].PointList.Count);
             Assert.Equal(new PointF(0.49f, 0.49f), input.ChartData.DataSeriesList[0].PointList[49]);
+            Assert.Equal(Color.White, input.ChartData.DataSeriesList[0].LineStyle.LineColor);
+            // The strip chart's own times follow the log's rate of 100 a second.
+            Assert.Equal(0.49f, Gui.Field<List<PointF>>(main.StripChart, "series1")[49].X, 3);
             Assert.Equal(main.Device.Flash.Skip((int)(FormMain.SetupStart - FormMain.FlashStart)).Take(0x8000), main.DataLog.ByteArraySetup);
             File.Delete(saved);
         }

@@ -79,7 +79,11 @@ namespace MAF_FusionIII
             TableGrid.OnGridChange += (s, e) => ShowCurve();
             StripChart.AxisMaximumY = 5;
             StripChart.DecimalPlaceY = 1;
+            StripChart.EnableSeries2 = true;
+            StripChart.EnableScrollBar = true;
             Curve.AxisMaxX = 5;
+            Curve.AxisTickX = 0.5f;
+            Curve.DecimalPlaceAxisX = 1;
             Curve.AxisMaxY = 5;
             Curve.Chart.ChartData.DataSeriesList.Add(curve);
 
@@ -239,13 +243,16 @@ namespace MAF_FusionIII
             if (logInput == null)
             {
                 logInput = DataChart.AddChart("MAF Input");
-                logInput.ChartData.DataSeriesList.Add(new DataSeries());
+                logInput.YLimMax = 5;
+                logInput.ChartData.DataSeriesList.Add(new DataSeries { LineStyle = new LineStyle { LineColor = Color.White } });
                 logOutput = DataChart.AddChart("MAF Output");
-                logOutput.ChartData.DataSeriesList.Add(new DataSeries());
+                logOutput.YLimMax = 5;
+                logOutput.ChartData.DataSeriesList.Add(new DataSeries { LineStyle = new LineStyle { LineColor = Color.White } });
             }
             logInput.ChartData.DataSeriesList[0].PointList.Clear();
             logOutput.ChartData.DataSeriesList[0].PointList.Clear();
-            StripChart.Reset();
+            // The strip chart steps its own times by TickSize, so one tick is one sample; the setter resets it.
+            StripChart.TickSize = 1m / (decimal)rate;
             for (int i = 0; i < count; i++, at += size)
             {
                 PointF input = new PointF(i / rate, BitConverter.ToInt16(arr, at) / 1000f);

@@ -997,6 +997,8 @@ namespace DataChartControl
 		protected override void OnMouseDown(MouseEventArgs e)
 		{
 			base.OnMouseDown(e);
+			// The arrow keys move the cursor, as after the Zoom buttons.
+			this.Focus();
 
 			if (e.Button == MouseButtons.Left)
 			{
@@ -1344,6 +1346,7 @@ namespace DataChartControl
 			e.Graphics.InterpolationMode = InterpolationMode.Default;
  
 			e.Graphics.DrawImageUnscaled(bmpChart, 0, 0);
+			e.Graphics.Flush();
 
 			if (labelCurrentTime != null)
 			{

@@ -60,6 +60,11 @@ namespace MafFusion.Tests
                 Assert.Equal(Inside(bitmap, grid.GridColumns[1].NumericCellList[0].MouseHitArea),
                     Inside(bitmap, grid.GridColumns[0].NumericCellList[0].MouseHitArea));
             }
+            // Cells made as the grid grows take its limits too.
+            grid.Columns = 12;
+            grid.Rows = 12;
+            Assert.Equal(100m, grid.GridColumns[11].NumericCellList[0].ScaledMaximum);
+            Assert.Equal(100m, grid.GridColumns[0].NumericCellList[11].ScaledMaximum);
         }
 
         [Fact]
@@ -123,6 +128,15 @@ namespace MafFusion.Tests
         }
 
         // 008_CalleLin
+
+        [Fact]
+        public void ADuplicatedColumnKeepsItsFormat()
+        {
+            JalbevelGrid grid = main.TableGrid;
+            grid.ColumnDuplicate(3, 1);
+            Assert.Equal("MAF Output Voltage", grid.GridColumns[3].ColumnFormat.Title);
+            Assert.Equal(3, grid.GridColumns[3].ColumnFormat.DecimalPlaces);
+        }
 
         [Fact]
         public void DraggingRightAcrossColumnHeadersSelectsOnlyTheRange()

@@ -61,12 +61,16 @@ namespace MafFusion.Tests
             grid.SetCellValue(new Point(0, 0), 3m);
             ClickCell(0, 0);
             Gui.Key(grid, Keys.Control | Keys.C);
+            // Each paste tells the host, as typing does: the Curve tab follows OnGridChange.
+            int changes = 0;
+            grid.OnGridChange += (s, e) => changes++;
             ClickCell(1, 2);
             Gui.Key(grid, Keys.Control | Keys.V);
             ClickCell(2, 2);
             Gui.Key(grid, Keys.Control | Keys.V);
             Assert.Equal(3m, grid.GetCellValue(new Point(1, 2)));
             Assert.Equal(3m, grid.GetCellValue(new Point(2, 2)));
+            Assert.Equal(2, changes);
 
             Gui.Key(grid, Keys.Control | Keys.Z);
             Assert.Equal(0m, grid.GetCellValue(new Point(2, 2)));
@@ -121,6 +125,12 @@ namespace MafFusion.Tests
             // A line with too many fields is refused.
             Gui.AnswerMessageBox("OK");
             Assert.False(grid.CsvDataToGrid(csv.Replace("1.5,", "1.5,1,"), 4, 4));
+            // Text with no numeric rows is refused by its row count, and the loaded values stay.
+            List<string> captions = new List<string>();
+            Gui.AnswerMessageBox("OK", captions);
+            Assert.False(grid.CsvDataToGrid("a,b\nc,d", 4, 4));
+            Assert.Equal(new[] { "Data format error..." }, captions);
+            Assert.Equal(1.5m, grid.GetCellValue(new Point(0, 0)));
         }
 
         [Fact]

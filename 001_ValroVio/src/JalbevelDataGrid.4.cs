@@ -1300,7 +1300,7 @@ namespace ValroVio
             // column header cell.
             for (int iColumn = 0; iColumn < columnHeaderCells.Count; iColumn++)
             {
-                NumericCell newValueCell = new NumericCell(NumericCellType.GridCell, false, 0, newRow, iColumn);
+                NumericCell newValueCell = new NumericCell(NumericCellType.GridCell, false, 0, newRow, iColumn, cellMinimumValue, cellMaximumValue);
                 gridColumns[iColumn].NumericCellList.Add(newValueCell);
                 SetCellValue(new Point(iColumn, newRow), 0);
             }

@@ -368,7 +368,7 @@ namespace ValroVio
 
             for (int row = 0; row < rowHeaderCells.Count; row++)
             {
-                NumericCell newCell = new NumericCell(NumericCellType.GridCell, false, 0, row, col);
+                NumericCell newCell = new NumericCell(NumericCellType.GridCell, false, 0, row, col, cellMinimumValue, cellMaximumValue);
 
                 gridColumns[col].NumericCellList.Add(newCell);
 

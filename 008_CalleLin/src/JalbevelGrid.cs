@@ -2920,6 +2920,7 @@ namespace CalleLin
                 columnHeaderCells[columnPosition] = columnHeaderCells[columnPosition + 1].Clone();
 
                 GridCellColumn gcc = new GridCellColumn();
+                gcc.ColumnFormat = gridColumns[columnPosition].ColumnFormat.Clone();
                 gridColumns.Insert(columnPosition, gcc);
 
                 for (int j = 0; j < rowHeaderCells.Count; j++)
@@ -3584,6 +3585,9 @@ namespace CalleLin
 
             PasteDataToGrid();
 
+            if (OnGridChange != null)
+                GridChange(new EventArgs());
+
             InvalidateAllPanels();
         }
 
@@ -3687,7 +3691,8 @@ namespace CalleLin
         /// Writes the parsed block with its top-left value at the first selected cell, the leftmost
         /// cell of the topmost selected row. The size of the selection does not limit the block.
         /// Values that fall outside the grid or do not parse are skipped. Cells are written through
-        /// Value directly, so OnGridChange is not raised and clamping waits for the next paint.
+        /// Value directly, so clamping waits for the next paint; PasteClipboardData then raises
+        /// OnGridChange once.
         /// </summary>
         private void PasteDataToGrid()
         {
@@ -3907,8 +3912,8 @@ namespace CalleLin
         /// <returns>true if the data was loaded</returns>
         public bool CsvDataToGrid(string stringCsvData, int minFields, int maxFields)
         {
-            // Rejects data whose field count is outside minFields..maxFields, or whose row count
-            // is outside the row limits, before anything changes. Setting Rows keeps the existing
+            // Rejects data whose row count is outside the row limits, or whose field count is
+            // outside minFields..maxFields, before anything changes. Setting Rows keeps the existing
             // cells and only adds or trims rows at the end. Columns missing from the data
             // therefore keep their old values. Values beyond the column count are ignored by
             // SetCellValue, which raises OnGridChange for each value that changes.
@@ -3949,20 +3954,20 @@ namespace CalleLin
 
                 // get rows/cols to determine selected area vs data size
                 int dataRows = parsedData.Count;
-                // If no rows survive the filtering, this index throws and the catch reports a
-                // parse error.
+                // The row count is checked first, so text with no numeric rows is refused here
+                // (the minimum is at least 1) before the first row is read.
+                if (dataRows < this.minimumNumberOfRows || dataRows > this.maximumNumberOfRows)
+                {
+                    MessageBox.Show("Error - number of data rows!", "Data format error...",
+                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return false;
+                }
                 List<string> parseColumns = parsedData[0];
                 int dataColumns = parseColumns.Count;
 
                 if (dataColumns < minFields || dataColumns > maxFields)
                 {
                     MessageBox.Show("Error - invalid number of data fields!", "Data format error...",
-                                              MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    return false;
-                }
-                else if (dataRows < this.minimumNumberOfRows || dataRows > this.maximumNumberOfRows)
-                {
-                    MessageBox.Show("Error - number of data rows!", "Data format error...",
                                               MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }

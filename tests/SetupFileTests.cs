@@ -78,6 +78,17 @@ namespace MafFusion.Tests
             // Unchanged since the load: no question, and CheckForUserDataSave stays quiet too.
             setup.CheckForUserDataSave();
             Assert.Single(asked);
+
+            // An empty file is refused by its checksum: nothing is parsed and the name stays.
+            string empty = Path.Combine(folder, "empty.set");
+            File.WriteAllBytes(empty, new byte[0]);
+            parsed = null;
+            Gui.AnswerMessageBox("OK", asked);
+            Gui.AnswerFileDialog(empty);
+            Assert.False(setup.LoadSetupFromFile());
+            Assert.Equal("Checksum Error.", asked.Last());
+            Assert.Null(parsed);
+            Assert.Equal("b.set", setup.Filename);
             Directory.Delete(folder, true);
         }
 

@@ -387,9 +387,10 @@ namespace SyraLio
 					if( (myStream = openDialog.OpenFile()) != null) {
 						
 						BinaryReader myReader= new BinaryReader(myStream);
-						// A single Read may return fewer bytes than asked, and a short file leaves
-						// the tail of byteTempArray holding whatever the last load put there; the
-						// checks below run on the whole buffer either way.
+						// A single Read may return fewer bytes than asked; the buffer is cleared
+						// first, so a short or empty file's missing tail reads as zeros and the
+						// checks below run on what the file holds, not on the last load.
+						Array.Clear(byteTempArray,0,byteTempArray.Length);
 						myReader.Read(byteTempArray,0,byteTempArray.Length);
 						myStream.Close();
 						

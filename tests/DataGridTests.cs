@@ -53,6 +53,15 @@ namespace MafFusion.Tests
             Gui.Key(grid, Keys.Return);
             Assert.Equal(4m, grid.GetCellValue(new Point(1, 1)));
             Assert.Equal(new[] { 5m, 4m }, changes);
+
+            // The typed point is the decimal mark where the culture's is a comma.
+            Gui.InCulture("de-DE", () =>
+            {
+                ClickCell(1, 1, clicks: 2);
+                Gui.Type(grid, "3.0");
+                Gui.Key(grid, Keys.Return);
+            });
+            Assert.Equal(3m, grid.GetCellValue(new Point(1, 1)));
         }
 
         [Fact]

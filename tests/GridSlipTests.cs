@@ -79,6 +79,42 @@ namespace MafFusion.Tests
         }
 
         [Fact]
+        public void APlainArrowWithNoKeyboardEndStepsFromTheSelectedCell()
+        {
+            JalbevelDataGrid grid = main.SetupGrid;
+            GridSubPanel cells = Gui.Field<GridSubPanel>(grid, "panelGridCells");
+            Gui.Click(cells, Gui.Centre(grid.GridColumns[2].NumericCellList[2].MouseHitArea));
+            Gui.Key(grid, Keys.Escape);
+            Gui.Click(Gui.Field<GridSubPanel>(grid, "panelGridHeader"), new Point(2, 2));
+            Gui.Key(grid, Keys.Down);
+            Assert.Same(grid.GridColumns[0].NumericCellList[1], grid.SelectedCell);
+
+            // The second grid: a right click clears its keyboard end.
+            JalbevelGrid tables = main.TableGrid;
+            main.Tabs.SelectedTab = (TabPage)tables.Parent;
+            GridSubPanel tableCells = Gui.Field<GridSubPanel>(tables, "panelGridCells");
+            tableCells.Refresh();
+            Gui.Click(tableCells, Gui.Centre(tables.GridColumns[1].NumericCellList[2].MouseHitArea));
+            Gui.Click(tableCells, Gui.Centre(tables.GridColumns[1].NumericCellList[2].MouseHitArea), MouseButtons.Right);
+            Gui.Key(tables, Keys.Down);
+            Assert.Same(tables.GridColumns[1].NumericCellList[3], tables.SelectedCell);
+        }
+
+        [Fact]
+        public void TheCursorBlinkRunsOnTheWindowsThread()
+        {
+            int ui = System.Threading.Thread.CurrentThread.ManagedThreadId;
+            foreach (Control grid in new Control[] { main.SetupGrid, main.TableGrid })
+            {
+                main.Tabs.SelectedTab = (TabPage)grid.Parent;
+                int ticked = 0;
+                Gui.Field<System.Timers.Timer>(grid, "cursorTimer").Elapsed += (s, e) => ticked = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                Gui.Pump(() => ticked != 0, 2000);
+                Assert.Equal(ui, ticked);
+            }
+        }
+
+        [Fact]
         public void The3dChartHasOneVertexPerCellAtItsHeaders()
         {
             JalbevelDataGrid grid = main.SetupGrid;

@@ -124,6 +124,15 @@ namespace MafFusion.Tests
             foreach (char c in text) Call(control, "OnKeyPress", new KeyPressEventArgs(c));
         }
 
+        /// <summary>Runs act in the named culture, then puts the thread's own culture back.</summary>
+        public static void InCulture(string name, Action act)
+        {
+            System.Globalization.CultureInfo old = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo(name);
+            try { act(); }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = old; }
+        }
+
         public static TControl Find<TControl>(Control parent, string name) where TControl : Control
         {
             return (TControl)parent.Controls.Find(name, true).Single();

@@ -43,6 +43,15 @@ namespace MafFusion.Tests
             grid.SetCellValue(new Point(1, 5), 2m);
             Assert.Equal(2m, grid.GetCellValue(new Point(1, 5)));
             Assert.Equal(1, changes);
+
+            // Typed, with a point for the decimal mark where the culture's is a comma.
+            ClickCell(1, 2);
+            Gui.InCulture("de-DE", () =>
+            {
+                Gui.Type(grid, "2.5");
+                Gui.Key(grid, Keys.Return);
+            });
+            Assert.Equal(2.5m, grid.GetCellValue(new Point(1, 2)));
         }
 
         [Fact]

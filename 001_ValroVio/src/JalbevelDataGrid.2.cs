@@ -721,7 +721,7 @@ namespace ValroVio
         /// </summary>
         private void CalcFontSize()
         {
-            CreateGraphics();
+            CreateGraphics().Dispose();
 
             // The cell size is brought up to date before its height is read below.
             CheckCellSize();

@@ -262,6 +262,7 @@ namespace ValroVio
                                                         {
                                                             double colorFactor = GetColorFactor(numericCell.CellValue, numericCell.ScaledMaximum, numericCell.ScaledMinimum);
                                                             Color cellFinalColor = GetInterpolatedColor(colorFactor);
+                                                            whiteBrush.Dispose();
                                                             whiteBrush = new SolidBrush(cellFinalColor);
                                                             e.Graphics.FillRectangle(whiteBrush, cellHitArea);
                                                         }

@@ -324,10 +324,10 @@ namespace ValroVio
 				if (cellTemp.Row > 0)
 				{
 					DeselectEntireGrid();
-					// When a shift-extended range exists (anchor and moving end differ), a plain
-					// arrow collapses the selection onto the moving end cell instead of stepping
-					// one row.
-					if (!Equals(this.cellSelectStart, this.cellKeySelect))
+					// When a shift-extended range exists (anchor and moving end differ, and the
+					// end is not the -1 that Escape leaves), a plain arrow collapses the selection
+					// onto the moving end cell instead of stepping one row.
+					if (!Equals(this.cellSelectStart, this.cellKeySelect) && this.cellKeySelect.X >= 0)
 					{
 						cellTemp = this.gridColumns[this.cellKeySelect.X].NumericCellList[this.cellKeySelect.Y];
 					}
@@ -381,7 +381,7 @@ namespace ValroVio
 					// keyboard selection start is.
 					// Since the key vars are different from the selected cell need to make sure
 					//to set them to the selected cell as well.
-					if (!Equals(this.cellSelectStart, this.cellKeySelect))
+					if (!Equals(this.cellSelectStart, this.cellKeySelect) && this.cellKeySelect.X >= 0)
 					{
 						cellTemp = this.gridColumns[this.cellKeySelect.X].NumericCellList[this.cellKeySelect.Y];
 					}
@@ -432,7 +432,7 @@ namespace ValroVio
 					// need to check the selected cell index. It might not be the one that the
 					// keyboard selection start is.
 					int newColumn = cellTemp.Column + 1;
-					if (!Equals(this.cellSelectStart, this.cellKeySelect))
+					if (!Equals(this.cellSelectStart, this.cellKeySelect) && this.cellKeySelect.X >= 0)
 					{
 						cellTemp = this.gridColumns[this.cellKeySelect.X].NumericCellList[this.cellKeySelect.Y];
 						// With a shift-extended range, the selection collapses onto the moving
@@ -483,7 +483,7 @@ namespace ValroVio
 				{
 					DeselectEntireGrid();
 					int newColumn = cellTemp.Column - 1;
-					if (!Equals(this.cellSelectStart, this.cellKeySelect))
+					if (!Equals(this.cellSelectStart, this.cellKeySelect) && this.cellKeySelect.X >= 0)
 					{
 						cellTemp = this.gridColumns[this.cellKeySelect.X].NumericCellList[this.cellKeySelect.Y];
 						newColumn = this.cellKeySelect.X;
@@ -686,8 +686,9 @@ namespace ValroVio
 				bool success = false;
 				decimal val;
 				// Text that does not parse as a decimal leaves the stored value untouched. The
-				// cell leaves editing mode either way.
-				success = decimal.TryParse(this.editingCell.StringEditing, out val);
+				// cell leaves editing mode either way. The editor takes '.' as its only decimal
+				// mark, so the text is read in the invariant culture.
+				success = decimal.TryParse(this.editingCell.StringEditing, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out val);
 				if (success)
 				{
 					if (this.editingCell.CellType == NumericCellType.ColumnHeaderCell)

@@ -108,8 +108,8 @@ namespace ValroVio
         private GridSubPanel panelGridRowTitle;
 
         /// <summary>
-        /// Elapsed comes on a thread-pool thread, not the UI thread, because the constructor sets
-        /// no SynchronizingObject.
+        /// Elapsed comes on the UI thread once the handle exists: the constructor makes the
+        /// control its SynchronizingObject.
         /// </summary>
         private System.Timers.Timer cursorTimer = new System.Timers.Timer(350d);
         private bool cursorVisible;
@@ -257,7 +257,7 @@ namespace ValroVio
         private Point mouseDownScroll = new Point();
 
         /// <summary>
-        /// Same thread rule as cursorTimer, firing every 80 ms.
+        /// Fires every 80 ms on a thread-pool thread; it only sets scrollTimerFlag.
         /// </summary>
         private System.Timers.Timer scrollTimer = new System.Timers.Timer(80d);
         private bool scrollTimerFlag;
@@ -343,9 +343,11 @@ namespace ValroVio
             stringFormatCell.Alignment = StringAlignment.Center;
             stringFormatCell.LineAlignment = StringAlignment.Center;
 
-            // Both timers start at construction and repeat, before the control is shown.
+            // Both timers start at construction and repeat, before the control is shown. The
+            // blink repaints the panels, so its Elapsed is marshalled to the UI thread.
             cursorTimer.Elapsed += cursorTimer_Elapsed;
             cursorTimer.AutoReset = true;
+            cursorTimer.SynchronizingObject = this;
             cursorTimer.Enabled = true;
 
             scrollTimer.Elapsed += scrollTimer_Elapsed;
@@ -366,6 +368,19 @@ namespace ValroVio
             // Size is set last, so any layout run by the resize finds every child panel, the
             // toolstrip and the chart already created.
             Size = new Size(800, 400);
+        }
+
+        /// <summary>
+        /// The timers stop with the control, so no tick reaches it once it is gone.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                cursorTimer.Dispose();
+                scrollTimer.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
 

@@ -325,8 +325,9 @@ namespace CalleLin
 			#region The Timers
 			cursorTimer.Elapsed += new ElapsedEventHandler(cursorTimer_Elapsed);
 			cursorTimer.AutoReset = true;
-			// Both timers start at once. System.Timers.Timer raises Elapsed on thread-pool
-			// threads, not on the UI thread.
+			// Both timers start at once. The blink repaints the panels, so its Elapsed is
+			// marshalled to the UI thread; the scroll timer only sets a flag.
+			cursorTimer.SynchronizingObject = this;
 			cursorTimer.Enabled = true;
 
 			scrollTimer.Elapsed += new ElapsedEventHandler(scrollTimer_Elapsed);
@@ -348,6 +349,19 @@ namespace CalleLin
 			panelControls.Location = new Point(0, 0);
 			// Setting the size raises layout, which places the sub-panels through OnLayout.
 			this.Size = new Size(800, 400);
+		}
+
+		/// <summary>
+		/// The timers stop with the control, so no tick reaches it once it is gone.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				cursorTimer.Dispose();
+				scrollTimer.Dispose();
+			}
+			base.Dispose(disposing);
 		}
 
 		#endregion
@@ -1473,7 +1487,7 @@ namespace CalleLin
 															}
 															else if (gc.Selected == false)
 															{
-																if ((gc.CellSortError) && (this.rowHeaderCheckAscending))
+																if ((gc.CellSortError) && gcc.ColumnFormat.EnableColumnFormat && gcc.ColumnFormat.CheckAscending)
 																{
 																	e.Graphics.FillRectangle(errorBackgroundBrush, paintRectangle);
 																	string strText = gc.Value.ToString(stringColorCellFormat);
@@ -1494,6 +1508,7 @@ namespace CalleLin
 																		double factorAll = GetColorFactor(gc.Value, cellMax, cellMin);
 
 																		Color clrInterpolated = GetInterpolatedColor(factorAll);
+																		scaledColorBrush.Dispose();
 																		scaledColorBrush = new SolidBrush(clrInterpolated);
 																		e.Graphics.FillRectangle(scaledColorBrush, paintRectangle);
 																	}
@@ -4458,7 +4473,7 @@ namespace CalleLin
                 {
                     DeselectEntireGrid();
 
-                    if (!cellSelectStart.Equals(cellKeySelect))
+                    if (!cellSelectStart.Equals(cellKeySelect) && cellKeySelect.X >= 0)
                     {
                         gcSel = gridColumns[cellKeySelect.X].NumericCellList[cellKeySelect.Y];
                     }
@@ -4504,7 +4519,7 @@ namespace CalleLin
                 {
                     DeselectEntireGrid();
 
-                    if (!cellSelectStart.Equals(cellKeySelect))
+                    if (!cellSelectStart.Equals(cellKeySelect) && cellKeySelect.X >= 0)
                     {
                         gcSel = gridColumns[cellKeySelect.X].NumericCellList[cellKeySelect.Y];
                     }
@@ -4550,7 +4565,7 @@ namespace CalleLin
 
                     // After a Shift range, the selection collapses onto the key cursor cell.
                     // colPtr becomes the key cursor's column, and the row is taken from that cell.
-                    if (!cellSelectStart.Equals(cellKeySelect))
+                    if (!cellSelectStart.Equals(cellKeySelect) && cellKeySelect.X >= 0)
                     {
                         gcSel = gridColumns[cellKeySelect.X].NumericCellList[cellKeySelect.Y];
                         colPtr = cellKeySelect.X;
@@ -4595,7 +4610,7 @@ namespace CalleLin
 
                     int colPtr = gcSel.Column - 1;
 
-                    if (!cellSelectStart.Equals(cellKeySelect))
+                    if (!cellSelectStart.Equals(cellKeySelect) && cellKeySelect.X >= 0)
                     {
                         gcSel = gridColumns[cellKeySelect.X].NumericCellList[cellKeySelect.Y];
                         colPtr = cellKeySelect.X;
@@ -4809,8 +4824,9 @@ namespace CalleLin
                 decimal parsedValue;
                 // Empty or unparseable text leaves the value unchanged. A parsed value goes
                 // through UpdateCellValue and may raise OnGridChange; clamping to the limits waits
-                // for the next paint.
-                bool validValue = decimal.TryParse(editingCell.StringEditing, out parsedValue);
+                // for the next paint. The editor takes '.' as its only decimal mark, so the text
+                // is read in the invariant culture.
+                bool validValue = decimal.TryParse(editingCell.StringEditing, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out parsedValue);
                 if (validValue)
                 {
                     UpdateCellValue(editingCell, parsedValue);

@@ -934,6 +934,7 @@ namespace StripChart{
             // hScrollBar
             // 
             this.hScrollBar.Dock = DockStyle.Bottom;
+            this.hScrollBar.Visible = false;
             this.hScrollBar.Location = new System.Drawing.Point(0, 133);
             this.hScrollBar.Name = "hScrollBar";
             this.hScrollBar.Size = new System.Drawing.Size(454, 17);
@@ -958,7 +959,7 @@ namespace StripChart{
         {
             #region Resource creation
 
-            // The X range follows the scroll position: at start index 49 with tickSize 0.1 the
+            // The X range follows the scroll position: from X_AxisStart 0, at start index 49 with tickSize 0.1 the
             // axis shows 4.9 to 14.9 with 100 elements.
             Int32 i = 0;
             #region Handle Auto fill axis data
@@ -971,7 +972,7 @@ namespace StripChart{
             else 
             {
                 // xAxis is in middle of scrolling update the axis minimum.
-                axisMinimumX =  seriesStartPtr * tickSize;
+                axisMinimumX = x_axisStart + seriesStartPtr * tickSize;
             }
             // Calculate the axis max
             axisMaximumX = axisMinimumX + numberOfElements * tickSize;
@@ -1132,12 +1133,12 @@ namespace StripChart{
             }
             #endregion
             #region Plot series 2 if enabled            
-            if ((series2.Count > 0) && (enableSeries2))
+            if ((series2.Count > seriesStartPtr) && (enableSeries2))
             {
                 // Should plot visible points only.
                 var counter = 0;
-                // Series 2 is indexed from series 1's start pointer, so it must hold at least that
-                // many points.
+                // Series 2 is indexed from series 1's start pointer, so it is drawn only when it
+                // holds more points than that.
                 var startY = gridEndY - (series2[seriesStartPtr].Y - (float)axisMinimumY) * ySeriesIncrement;
                 var startX = gridStartX;
                 for (i = seriesStartPtr; i < Math.Min(series2.Count - 1, seriesStartPtr + numberOfElements); i++)

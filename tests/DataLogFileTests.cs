@@ -70,6 +70,17 @@ namespace MafFusion.Tests
             Assert.Equal(0, parsed[41]);
             Assert.Equal(0x55, opened.ByteArraySetup[5]);
             Assert.Equal("saved.log", opened.Filename);
+
+            // A file shorter than the setup and log is refused, and what was open stays.
+            string shortFile = Path.Combine(folder, "short.log");
+            File.WriteAllBytes(shortFile, new byte[100]);
+            List<string> errors = new List<string>();
+            Gui.AnswerFileDialog(shortFile);
+            Gui.AnswerMessageBox("OK", errors);
+            opened.LoadDataLogFromFile();
+            Assert.Equal(new[] { "File I/O Error" }, errors);
+            Assert.Equal(0x55, opened.ByteArraySetup[5]);
+            Assert.Equal("saved.log", opened.Filename);
             Directory.Delete(folder, true);
         }
     }

@@ -483,7 +483,10 @@ namespace ValraNex
                         BinaryReader reader = new System.IO.BinaryReader(myStream);
 
                         // The sizes come from the headers, not from the file, so the file must
-                        // match the current setup and log sizes.
+                        // match the current setup and log sizes. A shorter file is refused before
+                        // either buffer is overwritten.
+                        if (myStream.Length < byteArraySetup.Length + byteArrayDataLog.Length)
+                            throw new EndOfStreamException();
                         reader.Read(byteArraySetup, 0, byteArraySetup.Length);
                         reader.Read(byteArrayDataLog, 0, byteArrayDataLog.Length);
 

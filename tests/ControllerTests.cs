@@ -122,13 +122,27 @@ namespace MafFusion.Tests
             Assert.Equal(101u, BitConverter.ToUInt32(main.Device.Flash, (int)(FormMain.VersionAddress - FormMain.FlashStart)));
             Assert.Equal((ushort)UsbMode.RunMode, main.Device.Mode);
 
-            // A file for another image is refused after the erase: the update fails.
+            // A file for another image is refused before the erase: the update fails and the
+            // controller keeps its firmware.
             File.WriteAllBytes(update, MakeFirmware(0x1234, 102, "Other"));
             Gui.AnswerFileDialog(update);
             main.UpdateFirmware();
             Assert.Equal("File Error.", AwaitMessage());
             Assert.True(Gui.Pump(() => failed));
+            Assert.Equal(101u, BitConverter.ToUInt32(main.Device.Flash, (int)(FormMain.VersionAddress - FormMain.FlashStart)));
             File.Delete(update);
+
+            // A backup that cannot be written (a folder holds its name) stops the update before
+            // the erase.
+            string backupPath = Path.Combine(folder, "MAF Fusion III v1.01.fw");
+            File.Delete(backupPath);
+            Directory.CreateDirectory(backupPath);
+            File.WriteAllBytes(Path.Combine(folder, "new.fw"), MakeFirmware(FormMain.ImageId, 103, "MAF Fusion III v1.03"));
+            main.Controller.EnterUpdateMode(true, "new.fw");
+            Assert.True(Gui.Pump(() => main.Device.Mode == (ushort)UsbMode.UpdateMode));
+            main.Controller.UpdateFirmware(FormMain.ImageId, FormMain.FirmwareStart, FormMain.FirmwareEnd, folder, "fw");
+            Assert.Equal("", AwaitMessage());
+            Assert.False(Gui.Pump(() => main.Device.Flash.Take((int)FormMain.PageSize).All(b => b == 0xFF), 1000));
         }
 
         /// <summary>A firmware file: the 80-byte header, then the image with its version block.</summary>

@@ -765,11 +765,11 @@ namespace ObveLia
                     }
                 }
 
-                FlashWriteFunction = null;
+                FlashReadFunction = null;
             }
             catch (Exception ex)
             {
-                FlashWriteFunction = null;
+                FlashReadFunction = null;
                 SendProgressBarPositionChangedEvent(new ProgressBarPositionArgs(0));
                 MessageBox.Show(ex.ToString());
             }
@@ -1507,8 +1507,11 @@ namespace ObveLia
                 else
                 {
                     FlashReadFunction = null;
-                    this.SaveFlashImage();
-                    this.EraseFlashData();
+                    // Nothing is erased unless the backup was written.
+                    if (this.SaveFlashImage())
+                    {
+                        this.EraseFlashData();
+                    }
                 }
             }
             catch (Exception ex)
@@ -1519,7 +1522,7 @@ namespace ObveLia
             }
         }
 
-        private void SaveFlashImage()
+        private bool SaveFlashImage()
         {
             try
             {
@@ -1535,6 +1538,7 @@ namespace ObveLia
                     fileReader.Write(byteArrayFirmwareImage);
                     myStream.Close();
                 }
+                return true;
             }
             catch (Exception ex)
             {
@@ -1545,6 +1549,7 @@ namespace ObveLia
                 formStatus.Close();
                 FlashReadFunction = null;
                 MessageBox.Show(ex.ToString());
+                return false;
             }
         }
 
@@ -1552,6 +1557,14 @@ namespace ObveLia
         {
             try
             {
+                // The new image is loaded and checked before anything is erased, so a cancelled
+                // dialog or a file for another image leaves the controller's firmware in place.
+                if (!(this.autoUpdateFlag ? this.LoadFlashImageAutoUpdate() : this.LoadFlashImage()))
+                {
+                    formStatus.Close();
+                    SendFirmwareUpdateFailedEvent();
+                    return;
+                }
                 FlashEraseFunction = this.EraseFlashImageCallback;
                 formStatus.Text = "Erasing controller firmware memory.";
                 formStatus.SetLabelText("Erase Address:");
@@ -1604,34 +1617,9 @@ namespace ObveLia
                 {
                     FlashEraseFunction = null;
 
-                    // Erase has completed over the whole range, so the new image must load and be
-                    // written now; if loading fails, the controller is left with erased firmware
-                    // and only the failure event is raised.
-                    if (this.autoUpdateFlag)
-                    {
-                        if (this.LoadFlashImageAutoUpdate())
-                        {
-                            this.WriteFlashFirmwareImage();
-                        }
-                        else
-                        {
-                            formStatus.Close();
-                            SendFirmwareUpdateFailedEvent();
-                        }
-                    }
-                    else
-                    {
-                        if (this.LoadFlashImage())
-                        {
-                            this.WriteFlashFirmwareImage();
-                        }
-                        else
-                        {
-
-                            formStatus.Close();
-                            SendFirmwareUpdateFailedEvent();
-                        }
-                    }
+                    // Erase has completed over the whole range; the image loaded and checked in
+                    // EraseFlashData is written now.
+                    this.WriteFlashFirmwareImage();
                 }
             }
             catch (Exception ex)

@@ -32,11 +32,7 @@ namespace MafFusion.Tests
                 chart.EnableSeries2 = true;
                 for (int i = 0; i < 15; i++) chart.AddPointSeries1(0, i);
                 chart.AddPointSeries2(0, 1);
-                using (Bitmap bitmap = new Bitmap(chart.Width, chart.Height))
-                using (Graphics g = Graphics.FromImage(bitmap))
-                {
-                    Gui.Call(chart, "OnPaint", new System.Windows.Forms.PaintEventArgs(g, chart.ClientRectangle));
-                }
+                Gui.Paint(chart);
             }
         }
 

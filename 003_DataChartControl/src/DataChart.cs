@@ -1322,8 +1322,9 @@ namespace DataChartControl
 		/// </summary>
 		protected override void OnPaint(PaintEventArgs e)
 		{
-			// A new bitmap is created on every paint, and the previous one is released only when
-			// the control is resized.
+			// A new bitmap is created on every paint, and the previous one is released first.
+			if (bmpChart != null)
+				bmpChart.Dispose();
 			bmpChart = new Bitmap(ClientRectangle.Width, ClientRectangle.Height, PixelFormat.Format32bppPArgb);
 			Graphics g = Graphics.FromImage(bmpChart);
 			g.SmoothingMode = SmoothingMode.AntiAlias;
@@ -1440,9 +1441,10 @@ namespace DataChartControl
 
 				g.DrawRectangle(Pens.Black, dataChartList[i].RectTitleHitTest);
 
-				if (dataChartList[i].ChartEnabled)
+				brushDataColor.Dispose();
+				// A chart with no series yet shows the background colour, as a disabled one does.
+				if (dataChartList[i].ChartEnabled && dataChartList[i].ChartData.DataSeriesList.Count > 0)
 				{
-					// A chart with no series throws here.
 					brushDataColor = new SolidBrush(dataChartList[i].
 							ChartData.DataSeriesList[0].LineStyle.LineColor);
 				}
@@ -1585,7 +1587,8 @@ namespace DataChartControl
 
 			g.DrawRectangle(Pens.White, rectSelectedTitleHitTest);
 
-			brushDataColor = new SolidBrush(chart.ChartData.DataSeriesList[0].LineStyle.LineColor);
+			brushDataColor.Dispose();
+			brushDataColor = new SolidBrush(chart.ChartData.DataSeriesList.Count > 0 ? chart.ChartData.DataSeriesList[0].LineStyle.LineColor : this.BackColor);
 			g.FillRectangle(brushDataColor, rectSelectedTitleHitTest.X + rectSelectedTitleHitTest.Width - rectSelectedTitleHitTest.Height - 1, rectSelectedTitleHitTest.Y + 1, rectSelectedTitleHitTest.Height, rectSelectedTitleHitTest.Height - 2);
 
 			g.DrawString(stringTitle, titleFont, brushSelectedTitleFont,
@@ -1716,6 +1719,7 @@ namespace DataChartControl
 
 					g.DrawString(x.ToString(formatAxisX), tickFont, brushTickFont,
 						new PointF(point.X + tickFontSize.Width / 2, point.Y + 5), stringFormat);
+					stringFormat.Dispose();
 				}
 
 				for (float y = chart.YLimMin; y <= chart.YLimMax; y += chart.YTick)
@@ -1730,6 +1734,7 @@ namespace DataChartControl
 
 					g.DrawString(y.ToString(chart.YTickFormat), tickFont, brushTickFont,
 						new PointF(point.X - 3, point.Y - height / 2), stringFormat);
+					stringFormat.Dispose();
 				}
 
 				// draw line

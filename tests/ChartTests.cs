@@ -155,6 +155,20 @@ namespace MafFusion.Tests
             Gui.Call(chart, "OnMouseMove", new MouseEventArgs(MouseButtons.Left, 0, border.X, border.Y + 20, 0));
             Gui.Call(chart, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, border.X, border.Y + 20, 0));
             Assert.Equal(height + 20, chart.HeightTitleArea);
+
+            // A chart added with no series yet paints, listed and then selected.
+            ChartObject empty = chart.AddChart("Empty");
+            Gui.Paint(chart);
+            Gui.Click(chart, Gui.Centre(empty.RectTitleHitTest));
+            Gui.Click(chart, Gui.Centre(empty.RectTitleHitTest));
+            Assert.True(empty.Selected);
+            Gui.Paint(chart);
+            // Drawn to its end: the cursor is placed last.
+            Assert.NotEqual(Rectangle.Empty, empty.RectCursorHitTest);
+            // Each paint releases the last paint's bitmap.
+            Bitmap last = Gui.Field<Bitmap>(chart, "bmpChart");
+            Gui.Paint(chart);
+            Assert.Throws<ArgumentException>(() => last.Width);
         }
 
         [Fact]
@@ -195,6 +209,21 @@ namespace MafFusion.Tests
                         if (c.R > 200 && c.G < 60 && c.B < 60) red++;
                     }
                 Assert.True(red > 100, red.ToString());
+            }
+
+            // The last tick of 0 to 1 in tenths is drawn below the axis's right end.
+            curve.AxisMaxX = 1; curve.AxisTickX = 0.1f;
+            using (Bitmap bitmap = Gui.Draw(curve))
+            {
+                Rectangle area = Gui.Field<Rectangle>(curve, "rectGraphArea");
+                Assert.True(bitmap.GetPixel(area.Right, area.Bottom + 3).GetBrightness() < 0.3f);
+
+                // Far from zero, where adding a tick no longer changes a float, the axis still ends.
+                curve.AxisMaxX = 600000.5f; curve.AxisMinX = 600000; curve.AxisTickX = 0.01f;
+                using (Graphics g = Graphics.FromImage(bitmap))
+                {
+                    Assert.True(System.Threading.Tasks.Task.Run(() => Gui.Call(curve, "DrawChart", g)).Wait(5000));
+                }
             }
         }
     }

@@ -609,6 +609,7 @@ namespace FenvaRix
             rectGraphArea.Width -= (int)textSize.Height + _TitlePaddingY_Axis;
 
             fontBrush.Dispose();
+            sf.Dispose();
         }
 
         private void DrawXaxisTitle(Graphics g)
@@ -672,7 +673,7 @@ namespace FenvaRix
             {
                 // ** x variable range. x is axis x not pixel. **
                 // _AxisMinX < x < _AxisMaxX
-                for (x = _PlotMinX + ticks; x < _PlotMaxX; x += ticks)
+                for (int n = 1; (x = _PlotMinX + n * ticks) < _PlotMaxX - ticks / 1000; n++)
                     g.DrawLine(grayPen, Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMin), rectGraphArea),
                                         Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMax), rectGraphArea));
             }
@@ -682,15 +683,16 @@ namespace FenvaRix
             {
                 // ShowXGrid draws the horizontal lines at the Y ticks, interior only for the same
                 // reason.
-                for (y = _Chart.YLimMin + _Chart.YTick; y < _Chart.YLimMax; y += _Chart.YTick)
+                for (int n = 1; (y = _Chart.YLimMin + n * _Chart.YTick) < _Chart.YLimMax - _Chart.YTick / 1000; n++)
                     g.DrawLine(grayPen, Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(_PlotMinX, y), rectGraphArea),
                                         Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(_PlotMaxX, y), rectGraphArea));
             }
             #endregion
 
             #region Draw X Axis Tick
-            // draw each tick
-            for (x = _PlotMinX; x <= _PlotMaxX; x += ticks)
+            // draw each tick; each is counted from the minimum, not summed, so float error neither
+            // loses the last tick nor stalls the loop where adding the tick no longer changes x
+            for (int n = 0; (x = _PlotMinX + n * ticks) <= _PlotMaxX + ticks / 1000; n++)
             {
                 // Convert data point to screen point
                 PointF yxAxisLinePt = Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMin), rectGraphArea);
@@ -707,11 +709,12 @@ namespace FenvaRix
                 sf.Alignment = StringAlignment.Far;
                 SizeF tickFontSize = g.MeasureString(x.ToString(_FormatAxisX), _TickFont);
                 g.DrawString(x.ToString(_FormatAxisX), _TickFont, SolidBrushblack, new PointF((yxAxisLinePt.X + tickFontSize.Width / 2), yxAxisLinePt.Y + 5), sf);
+                sf.Dispose();
             }
             #endregion
 
             #region Draw Y Axis Tick
-            for (y = _Chart.YLimMin; y <= _Chart.YLimMax; y += _Chart.YTick)
+            for (int n = 0; (y = _Chart.YLimMin + n * _Chart.YTick) <= _Chart.YLimMax + _Chart.YTick / 1000; n++)
             {
                 // Convert data point to screen point
                 PointF yAxisLinePt = Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(_PlotMinX, y), rectGraphArea);
@@ -727,6 +730,7 @@ namespace FenvaRix
 
                 g.DrawString(y.ToString(_Chart.YTickFormat), _TickFont, SolidBrushblack,
                     new PointF(yAxisLinePt.X - 3, yAxisLinePt.Y - charHeight.Height / 2), sf);
+                sf.Dispose();
             }
             #endregion
 

@@ -256,10 +256,11 @@ namespace SyraLio
 					// a longer existing file keeps its extra trailing bytes.
 					myStream=File.Open(this.stringFullPath, FileMode.Open);
 					compactSetupData(this.byteArray);
-					setupDataChecksum = CalcChecksum();
 					BinaryWriter myWriter= new BinaryWriter(myStream);
 					myWriter.Write(this.byteArray);
 					myStream.Close();
+					// The saved checksum is taken only once the write has gone through.
+					setupDataChecksum = CalcChecksum();
 					ShowInformationBox("Setup file has been saved to disk.",1000);
 				}
 				else
@@ -275,7 +276,7 @@ namespace SyraLio
 					myStream.Close();
 				
 				// Any exception, including one thrown by the pack delegate, ends up here. The
-				// in-memory checksum may already have been updated even though the write failed.
+				// in-memory checksum is left as it was, so the changes still count as unsaved.
 				MessageBox.Show("Error Saving File","File I/O Error",MessageBoxButtons.OK,MessageBoxIcon.Error);
 			}
 			
@@ -313,11 +314,11 @@ namespace SyraLio
 					if( (myStream = saveDialog.OpenFile()) != null)
 					{
 						compactSetupData(this.byteArray);
-						setupDataChecksum = CalcChecksum();
 						
 						BinaryWriter myWriter= new BinaryWriter(myStream);
 						myWriter.Write(this.byteArray);
 						myStream.Close();
+						setupDataChecksum = CalcChecksum();
 						
 						stringFilename=saveDialog.FileName;
 						// stringFullPath keeps the full path for later overwrites, while Filename
@@ -457,7 +458,7 @@ namespace SyraLio
 			{
 				// Check if previous file exists - and load if it does!
 				if (File.Exists(lastFile)) {
-					myStream=File.Open(lastFile, FileMode.Open);
+					myStream=File.Open(lastFile, FileMode.Open, FileAccess.Read);
 					BinaryReader myReader= new BinaryReader(myStream);
 					myReader.Read(byteTempArray,0,byteTempArray.Length);
 					myStream.Close();

@@ -959,8 +959,8 @@ namespace StripChart{
         {
             #region Resource creation
 
-            // The X range follows the scroll position: from X_AxisStart 0, at start index 49 with tickSize 0.1 the
-            // axis shows 4.9 to 14.9 with 100 elements.
+            // The X range follows the scroll position: from X_AxisStart 0, at start index 49 with
+            // tickSize 0.1 the axis shows 4.9 to 14.9 with 100 elements.
             Int32 i = 0;
             #region Handle Auto fill axis data
             // If auto fill data, recalculate the axis ranges

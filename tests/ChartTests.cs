@@ -158,16 +158,16 @@ namespace MafFusion.Tests
 
             // A chart added with no series yet paints, listed and then selected.
             ChartObject empty = chart.AddChart("Empty");
-            Gui.Paint(chart);
+            Gui.Draw(chart).Dispose();
             Gui.Click(chart, Gui.Centre(empty.RectTitleHitTest));
             Gui.Click(chart, Gui.Centre(empty.RectTitleHitTest));
             Assert.True(empty.Selected);
-            Gui.Paint(chart);
+            Gui.Draw(chart).Dispose();
             // Drawn to its end: the cursor is placed last.
             Assert.NotEqual(Rectangle.Empty, empty.RectCursorHitTest);
             // Each paint releases the last paint's bitmap.
             Bitmap last = Gui.Field<Bitmap>(chart, "bmpChart");
-            Gui.Paint(chart);
+            Gui.Draw(chart).Dispose();
             Assert.Throws<ArgumentException>(() => last.Width);
         }
 

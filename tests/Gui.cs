@@ -146,16 +146,6 @@ namespace MafFusion.Tests
             return bitmap;
         }
 
-        /// <summary>Runs the control's own OnPaint on a bitmap, so an exception in it reaches the test.</summary>
-        public static void Paint(Control control)
-        {
-            using (Bitmap bitmap = new Bitmap(control.Width, control.Height))
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                Call(control, "OnPaint", new PaintEventArgs(g, control.ClientRectangle));
-            }
-        }
-
         /// <summary>The program's window, with its documents folder in a new temporary folder.</summary>
         public static MAF_FusionIII.FormMain NewMain()
         {

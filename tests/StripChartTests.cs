@@ -32,7 +32,7 @@ namespace MafFusion.Tests
                 chart.EnableSeries2 = true;
                 for (int i = 0; i < 15; i++) chart.AddPointSeries1(0, i);
                 chart.AddPointSeries2(0, 1);
-                Gui.Paint(chart);
+                Gui.Draw(chart).Dispose();
             }
         }
 

@@ -32,7 +32,7 @@ namespace MafFusion.Tests
             return bitmap.GetPixel(cell.X + 3, cell.Y + 3);
         }
 
-        // 001_ValroVio
+        // ValroVio
 
         [Fact]
         public void NewHeadersKeepTheirValuesAndAscend()

@@ -163,7 +163,7 @@ namespace MafFusion.Tests
             Assert.Contains(tables.GridColumns[3].NumericCellList[9], checkedCells);
         }
 
-        // 008_CalleLin
+        // CalleLin
 
         [Fact]
         public void ADuplicatedColumnKeepsItsFormat()

@@ -1534,7 +1534,7 @@ namespace ValroVio
             // and column counts that disagree, the whole undo history is discarded instead.
             if (nColumns <= 0 || nRows <= 0 || nColumns != gridColumns.Count)
             {
-                for (int n = 0; n < 5; n++)
+                for (int n = 0; n < numberOfUndoLevels; n++)
                 {
                     columnUndoList[n].Clear();
                     rowUndoList[n].Clear();

@@ -803,7 +803,7 @@ namespace ValroVio
             double otherFactor3 = Math.Max(0.5 - interpolationFactor, 0);
             // Alpha is fixed at 50, so the tint is translucent. The byte casts keep only the low 8
             // bits, so channels do not clamp when the factor leaves 0..1.
-            return Color.FromArgb(50, (int)(byte)((mColor1.R * otherFactor1 + mColor2.R * otherFactor2 + mColor3.R * otherFactor3) * 2.0), (int)(byte)((mColor1.G * otherFactor1 + mColor2.G * otherFactor2 + mColor3.G * otherFactor3) * 2.0), (int)(byte)((mColor1.B * otherFactor1 + mColor2.B * otherFactor2 + mColor3.B * otherFactor3) * 2.0));
+            return Color.FromArgb(50, (byte)((mColor1.R * otherFactor1 + mColor2.R * otherFactor2 + mColor3.R * otherFactor3) * 2.0), (byte)((mColor1.G * otherFactor1 + mColor2.G * otherFactor2 + mColor3.G * otherFactor3) * 2.0), (byte)((mColor1.B * otherFactor1 + mColor2.B * otherFactor2 + mColor3.B * otherFactor3) * 2.0));
         }
 
         private void cursorTimer_Elapsed(object sender, ElapsedEventArgs e)

@@ -135,7 +135,7 @@ namespace ValroVio
         /// <summary>
         /// Starts at CELL_WIDTH by CELL_HEIGHT (80 x 26); a loaded configuration can overwrite it.
         /// </summary>
-        private Size cellSize = new Size(80, 26);
+        private Size cellSize = new Size(CELL_WIDTH, CELL_HEIGHT);
         private Color cellEditingBackcolor = Color.LawnGreen;
         private Color cellEditingForecolor = Color.Black;
         private Color cellEditingCursorColor = Color.White;

@@ -12,11 +12,11 @@ using Xunit;
 namespace MafFusion.Tests
 {
     /// <summary>The grids' rules that gave wrong results: one test each.</summary>
-    public class GridSlipTests : IDisposable
+    public class GridRuleTests : IDisposable
     {
         readonly FormMain main = Gui.NewMain();
 
-        public GridSlipTests()
+        public GridRuleTests()
         {
             main.Show();
             Application.DoEvents();

@@ -1684,8 +1684,7 @@ namespace DataChartControl
 				// •Draw vertical grid lines
 				if (isYGrid)
 				{
-					float tick = (float) xTick;
-					for (float x = plotMinX + tick; x < plotMaxX; x += tick)
+					for (float x = plotMinX + xTick; x < plotMaxX; x += xTick)
 					{
 						g.DrawLine(penGridLine, Point2D(chart.YLimMin, chart.YLimMax, new PointF(x, chart.YLimMin),
 							rectChartPlot), Point2D(chart.YLimMin, chart.YLimMax, new PointF(x, chart.YLimMax), rectChartPlot));
@@ -1704,8 +1703,7 @@ namespace DataChartControl
 
 	
 				// on start of plotMin, draw tick
-				float xTickPoint = (float) xTick;
-				for (float x = plotMinX; x <= plotMaxX; x += xTickPoint)
+				for (float x = plotMinX; x <= plotMaxX; x += xTick)
 				{
 					//• Draw tick marks and values along the X axis
 					PointF point = Point2D(chart.YLimMin, chart.YLimMax, new PointF(x, chart.YLimMin), rectChartPlot);
@@ -1749,16 +1747,16 @@ namespace DataChartControl
 				// start time
 				if (showStartTime)
 				{
-					PointF startPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) startTime, chart.YLimMin), rectChartPlot);
-					PointF endPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) startTime, chart.YLimMax), rectChartPlot);
+					PointF startPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF(startTime, chart.YLimMin), rectChartPlot);
+					PointF endPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF(startTime, chart.YLimMax), rectChartPlot);
 					g.DrawLine(penStartCursor, startPoint, endPoint);
 				}
 
 				// end time
 				if (showEndTime)
 				{
-					PointF startPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) endTime, chart.YLimMin), rectChartPlot);
-					PointF endPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) endTime, chart.YLimMax), rectChartPlot);
+					PointF startPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF(endTime, chart.YLimMin), rectChartPlot);
+					PointF endPoint = Point2D(chart.YLimMin, chart.YLimMax, new PointF(endTime, chart.YLimMax), rectChartPlot);
 					// The end marker is also drawn with penStartCursor.
 					g.DrawLine(penStartCursor, startPoint, endPoint);
 				}
@@ -1769,8 +1767,8 @@ namespace DataChartControl
 				g.SetClip(rect);
 
 				// draw current time probe
-				PointF pt1 = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) cursorPosition, chart.YLimMin), rectChartPlot);
-				PointF pt2 = Point2D(chart.YLimMin, chart.YLimMax, new PointF((float) cursorPosition, chart.YLimMax), rectChartPlot);
+				PointF pt1 = Point2D(chart.YLimMin, chart.YLimMax, new PointF(cursorPosition, chart.YLimMin), rectChartPlot);
+				PointF pt2 = Point2D(chart.YLimMin, chart.YLimMax, new PointF(cursorPosition, chart.YLimMax), rectChartPlot);
 				g.DrawLine(penCursor, pt1, pt2);
 
 				// set hit test rect

@@ -1105,7 +1105,7 @@ namespace StripChart{
             #endregion
             #region Plot series 1
             // Calculate the series pixel increments
-            xSeriesIncrement = ((float)(gridEndX - gridStartX)) / ((float)numberOfElements);
+            xSeriesIncrement = ((float)(gridEndX - gridStartX)) / numberOfElements;
             // Pixels per Y unit; Y values above AxisMinimumY are multiplied by this and measured
             // up from the bottom line.
             ySeriesIncrement = (float)((gridEndY - strYMaxSize.Height / 2) - gridStartY) / (float)(Math.Abs(axisMaximumY - axisMinimumY));
@@ -1122,7 +1122,7 @@ namespace StripChart{
                 for (i = seriesStartPtr; i < Math.Min(series1.Count - 1, seriesStartPtr + numberOfElements); i++)
                 {
                     var p = series1[i + 1];
-                    var endX = (float)gridStartX + (float)xAxisObserver * xSeriesIncrement;
+                    var endX = (float)gridStartX + xAxisObserver * xSeriesIncrement;
                     var endY = gridEndY - (p.Y - (float)axisMinimumY) * ySeriesIncrement;
                     graph.DrawLine(penSeries1, startX, startY, endX, endY);
                     // Advance the point pointer.
@@ -1144,7 +1144,7 @@ namespace StripChart{
                 for (i = seriesStartPtr; i < Math.Min(series2.Count - 1, seriesStartPtr + numberOfElements); i++)
                 {
                     var p = series2[i + 1];
-                    var endX = (float)gridStartX + (float)(counter + 1) * xSeriesIncrement;
+                    var endX = (float)gridStartX + (counter + 1) * xSeriesIncrement;
                     var endY = gridEndY - (p.Y - (float)axisMinimumY) * ySeriesIncrement;
                     graph.DrawLine(penSeries2, startX, startY, endX, endY);
                     // Advance the point pointer.
@@ -1159,7 +1159,7 @@ namespace StripChart{
             #region Plot the cursor
             if (enableCursor)
             {
-                var xPointer = (float)gridStartX + ((float)cursorPosition * xSeriesIncrement);
+                var xPointer = (float)gridStartX + (cursorPosition * xSeriesIncrement);
                 graph.DrawLine(penCursor, xPointer , gridEndY, xPointer, gridStartY);
                 // Setup the hit rectangle
                 rectangleCursorHit.X = xPointer - 2;
@@ -1291,7 +1291,7 @@ namespace StripChart{
             // Calculate the cursor position 
             var mousePositionFactor = ((float)(e.X - rectangleGrid.X))/rectangleGrid.Width;
             // Scaled to slot number, e.g. halfway across 100 elements gives 50.
-            cursorPosition = (int)((float)numberOfElements * mousePositionFactor);
+            cursorPosition = (int)(numberOfElements * mousePositionFactor);
             // Validate the cursor range
             if (cursorPosition < 0)
             {

@@ -650,9 +650,6 @@ namespace FenvaRix
             // Y-Axis tick, grid line loop end reference variable = more than y don't exist
             float y;
 
-            // loop about parameter (x, y axis)
-            float ticks = (float)_AxisTickX;
-
             // Grid line pen
             Pen grayPen = new Pen(_GridLineColor, _GridLineWidth);
 
@@ -673,7 +670,7 @@ namespace FenvaRix
             {
                 // ** x variable range. x is axis x not pixel. **
                 // _AxisMinX < x < _AxisMaxX
-                for (int n = 1; (x = _PlotMinX + n * ticks) < _PlotMaxX - ticks / 1000; n++)
+                for (int n = 1; (x = _PlotMinX + n * _AxisTickX) < _PlotMaxX - _AxisTickX / 1000; n++)
                     g.DrawLine(grayPen, Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMin), rectGraphArea),
                                         Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMax), rectGraphArea));
             }
@@ -692,7 +689,7 @@ namespace FenvaRix
             #region Draw X Axis Tick
             // draw each tick; each is counted from the minimum, not summed, so float error neither
             // loses the last tick nor stalls the loop where adding the tick no longer changes x
-            for (int n = 0; (x = _PlotMinX + n * ticks) <= _PlotMaxX + ticks / 1000; n++)
+            for (int n = 0; (x = _PlotMinX + n * _AxisTickX) <= _PlotMaxX + _AxisTickX / 1000; n++)
             {
                 // Convert data point to screen point
                 PointF yxAxisLinePt = Point2D(_Chart.YLimMin, _Chart.YLimMax, new PointF(x, _Chart.YLimMin), rectGraphArea);

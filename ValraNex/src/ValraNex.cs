@@ -278,60 +278,36 @@ namespace ValraNex
         }
         public UInt32 GetControllerVersionId()
         {
-            UInt32 u32TempData = 0;
-
             // Log fields after data start are: version id at +0 (4 bytes), setup CRC at +4, data
             // count at +6, sample rate at +8, struct size at +10 and reserved at +12. The log must
             // hold at least OffsetDataStart + 14 bytes, or BitConverter throws. BitConverter uses
             // the machine byte order, which is little-endian on Windows.
-            u32TempData = BitConverter.ToUInt32(byteArrayDataLog, (int) dataLogHeader.OffsetDataStart);
-
-            return u32TempData;
+            return BitConverter.ToUInt32(byteArrayDataLog, dataLogHeader.OffsetDataStart);
         }
 
         public UInt16 GetSetupCrcFromDataLog()
         {
-            UInt16 u16TempData = 0;
-
-            u16TempData = BitConverter.ToUInt16(byteArrayDataLog, (int) (dataLogHeader.OffsetDataStart + 4));
-
-            return u16TempData;
+            return BitConverter.ToUInt16(byteArrayDataLog, dataLogHeader.OffsetDataStart + 4);
         }
 
         public Int16 GetDataCountFromDataLog()
         {
-            short s16TempData = 0;
-
-            s16TempData = BitConverter.ToInt16(byteArrayDataLog, (int) (dataLogHeader.OffsetDataStart + 6));
-
-            return s16TempData;
+            return BitConverter.ToInt16(byteArrayDataLog, dataLogHeader.OffsetDataStart + 6);
         }
 
         public short GetSampleRateFromDataLog()
         {
-            short s16TempData = 0;
-
-            s16TempData = BitConverter.ToInt16(byteArrayDataLog, (int) (dataLogHeader.OffsetDataStart + 8));
-
-            return s16TempData;
+            return BitConverter.ToInt16(byteArrayDataLog, dataLogHeader.OffsetDataStart + 8);
         }
 
         public short GetDataStructSizeFromDataLog()
         {
-            short s16TempData = 0;
-
-            s16TempData = BitConverter.ToInt16(byteArrayDataLog, (int) (dataLogHeader.OffsetDataStart + 10));
-
-            return s16TempData;
+            return BitConverter.ToInt16(byteArrayDataLog, dataLogHeader.OffsetDataStart + 10);
         }
 
         public short GetReserved1()
         {
-            short s16TempData = 0;
-
-            s16TempData = BitConverter.ToInt16(byteArrayDataLog, (int) (dataLogHeader.OffsetDataStart + 12));
-
-            return s16TempData;
+            return BitConverter.ToInt16(byteArrayDataLog, dataLogHeader.OffsetDataStart + 12);
         }
 
         /// <summary>
@@ -340,8 +316,7 @@ namespace ValraNex
         /// </summary>
         public ushort CalcChecksum()
         {
-            ushort checksum = crcCalc.FastCrc16(0xFFFF, byteArrayDataLog, byteArrayDataLog.Length);
-            return checksum;
+            return crcCalc.FastCrc16(0xFFFF, byteArrayDataLog, byteArrayDataLog.Length);
         }
 
         public void InitializeChecksum()

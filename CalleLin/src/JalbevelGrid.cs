@@ -143,7 +143,7 @@ namespace CalleLin
 		Color rowHeaderBordercolor = Color.Black;
 		CellBorderStyle rowHeaderBorderStyle = CellBorderStyle.Rounded;
 		Color rowHeaderTextcolor = Color.Black;
-		Font rowHeaderFont = new Font("Arial", 12, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point, ((byte)(0)));
+		Font rowHeaderFont = new Font("Arial", 12, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Point, 0);
 		Color rowHeaderSelectedBackcolor = Color.Gray;
 		Color rowHeaderSelectedTextcolor = Color.White;
 
@@ -3616,7 +3616,7 @@ namespace CalleLin
         {
             try
             {
-                if ((Clipboard.GetDataObject() as IDataObject) != null)
+                if (Clipboard.GetDataObject() != null)
                 {
                     IDataObject data = Clipboard.GetDataObject();
                     System.IO.Stream ms = (System.IO.Stream)data.GetData(DataFormats.CommaSeparatedValue);

@@ -235,10 +235,8 @@ namespace SyraLio
 		
 		
 		public ushort CalcChecksum() {
-			ushort checksum;
 			// do not include the checksum at the end of the file in the checksum - wouldnt work!
-			checksum=crcCalc.FastCrc16(0xffff,byteArray,(int)setupDataSize-4);
-			return checksum;
+			return crcCalc.FastCrc16(0xffff,byteArray,(int)setupDataSize-4);
 		}
 		
 		public void InitializeChecksum() {

@@ -180,7 +180,7 @@ namespace ObveLia
             // queued requests go out newest first.
             if (usbSendList.Count > 0)
             {
-                dataBuffer = (byte[])usbSendList[usbSendList.Count - 1];
+                dataBuffer = usbSendList[usbSendList.Count - 1];
                 usbSendList.RemoveAt(usbSendList.Count - 1);
                 usbPort.SpecifiedDevice.SendData(dataBuffer);
             }
@@ -657,7 +657,7 @@ namespace ObveLia
                 // Each read reply is placed at its offset from MemoryStartAddress in the temporary
                 // array, so that ByteTempArray mirrors the setup region.
                 uint array_index = Address - setupData.SetupHeader.MemoryStartAddress;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
 
                 Array.Copy(byteArray, 0, setupData.ByteTempArray, array_index, byteArray.Length);
 
@@ -734,8 +734,8 @@ namespace ObveLia
                 // over the first SetupDataSize - 4 bytes with seed 0xFFFF. ByteTempArray must
                 // therefore be at least 32766 bytes long.
                 Array.Copy(byteArray, 0, setupData.ByteTempArray, 32764, byteArray.Length);
-                ushort receiveCRC = (ushort)(BitConverter.ToUInt16(setupData.ByteTempArray, 32764));
-                ushort calcCRC = crcCalc.FastCrc16((ushort)65535, setupData.ByteTempArray, (int)setupData.SetupDataSize - 4);
+                ushort receiveCRC = BitConverter.ToUInt16(setupData.ByteTempArray, 32764);
+                ushort calcCRC = crcCalc.FastCrc16(65535, setupData.ByteTempArray, (int)setupData.SetupDataSize - 4);
                 if (receiveCRC == calcCRC)
                 {
                     // The parsed copy is replaced only after the checksum matches, so a bad read
@@ -833,7 +833,7 @@ namespace ObveLia
 
                 // Erase steps by one page, so the setup region is expected to start on a page
                 // boundary and be a whole number of pages.
-                Address = Address + (uint)flashPageEraseSize;
+                Address = Address + flashPageEraseSize;
 
                 decimal perc = Address - setupData.SetupHeader.MemoryStartAddress;
                 perc = perc / (setupData.SetupHeader.MemoryEndAddress - setupData.SetupHeader.MemoryStartAddress);
@@ -932,7 +932,7 @@ namespace ObveLia
                 // The same stepping rule as the firmware write: the next chunk follows the one
                 // just acknowledged.
                 array_index = Address - setupData.SetupHeader.MemoryStartAddress + NumberOfBytes;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
 
                 // last packet of info stops send by changing the presend value
                 if (Address + NumberOfBytes >= setupData.SetupHeader.MemoryEndAddress)
@@ -1070,7 +1070,7 @@ namespace ObveLia
                 }
 
                 uint array_index = Address - dataLog.DataLogHeader.MemoryStartAddress;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
                 Array.Copy(byteArray, 0, dataLog.ByteTempArrayDataLog, array_index, byteArray.Length);
 
                 if (Address + NumberOfBytes >= dataLog.DataLogHeader.MemoryEndAddress)
@@ -1138,7 +1138,7 @@ namespace ObveLia
 
                 if (FlashReadFunction != null)
                 {
-                    bool info = this.ReadFlash(setupData.SetupHeader.MemoryStartAddress, 52);
+                    bool info = this.ReadFlash(setupData.SetupHeader.MemoryStartAddress, MAX_BYTE_COUNT);
                     if (info == false)
                     {
                         FlashReadFunction = null;
@@ -1167,7 +1167,7 @@ namespace ObveLia
                 }
 
                 uint array_index = Address - setupData.SetupHeader.MemoryStartAddress;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
 
                 Array.Copy(byteArray, 0, setupData.ByteTempArray, array_index, byteArray.Length);
 
@@ -1242,8 +1242,8 @@ namespace ObveLia
                 }
 
                 Array.Copy(byteArray, 0, setupData.ByteTempArray, 32764, byteArray.Length);
-                ushort receiveCRC = (ushort)(BitConverter.ToUInt16(setupData.ByteTempArray, 32764));
-                ushort calcCRC = crcCalc.FastCrc16((ushort)65535, setupData.ByteTempArray, (int)setupData.SetupDataSize - 4);
+                ushort receiveCRC = BitConverter.ToUInt16(setupData.ByteTempArray, 32764);
+                ushort calcCRC = crcCalc.FastCrc16(65535, setupData.ByteTempArray, (int)setupData.SetupDataSize - 4);
                 Boolean setupIsGood = false;
                 if (receiveCRC == calcCRC)
                 {
@@ -1350,7 +1350,7 @@ namespace ObveLia
                 formStatus.Text = "Reading FLASH Data from controller";
                 if (FlashReadFunction != null)
                 {
-                    this.ReadFlash(imageVersionAddress, 52);
+                    this.ReadFlash(imageVersionAddress, MAX_BYTE_COUNT);
                 }
             }
             catch (Exception ex)
@@ -1415,7 +1415,7 @@ namespace ObveLia
                             FlashReadFunction = this.GetFlashImageCallback;
                             if (FlashReadFunction != null)
                             {
-                                this.ReadFlash(firmwareStartAddress, 52);
+                                this.ReadFlash(firmwareStartAddress, MAX_BYTE_COUNT);
                             }
                             return;
                         }
@@ -1475,7 +1475,7 @@ namespace ObveLia
                 // address A lands at A - start + 80. For example, with start 0x08000000, the reply
                 // for 0x08000034 goes to index 0x34 + 80 = 132.
                 uint array_index = Address - firmwareStartAddress + FIRMWARE_HEADER_SIZE;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
 
                 Array.Copy(byteArray, 0, byteArrayFirmwareImage, array_index, byteArray.Length);
 
@@ -1596,7 +1596,7 @@ namespace ObveLia
                     return;
                 }
 
-                Address = Address + (uint)flashPageEraseSize;
+                Address = Address + flashPageEraseSize;
                 string address = "0x0";
                 string addressStr = address + Address.ToString("X");
                 formStatus.SetTextBox(addressStr);
@@ -1675,7 +1675,7 @@ namespace ObveLia
                 // bytes at start the next chunk is buffer index 80 + 52 = 132, at flash address
                 // start + 52.
                 array_index = Address - firmwareStartAddress + FIRMWARE_HEADER_SIZE + NumberOfBytes;
-                Address = Address + (uint)NumberOfBytes;
+                Address = Address + NumberOfBytes;
 
                 // last packet of info stops send by changing the presend value
                 if (Address + NumberOfBytes >= firmwareEndAddress)

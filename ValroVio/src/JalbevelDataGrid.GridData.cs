@@ -774,11 +774,7 @@ namespace ValroVio
 
             // The byte export is not scaled by decimal places. The cast truncates toward zero, so
             // 12.7 gives 12. A value outside 0 to 255 throws OverflowException.
-            byte test = (byte)val;
-
-            byte[] value = { test };
-
-            return value;
+            return new byte[] { (byte)val };
         }
 
         public byte[] Int16ExportCellDataAsByteArray(int row, int col)
@@ -808,13 +804,9 @@ namespace ValroVio
             // 2 places, 12.345 becomes 1234.5 and then 1234.
             val *= decPlaces;
 
-            Int16 test = (Int16)val;
-
             // BitConverter writes in the machine's byte order, little-endian on usual Windows
             // hardware, so 1234 gives D2 04.
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int16)val);
         }
 
         public byte[] UInt16ExportCellDataAsByteArray(int row, int col)
@@ -843,11 +835,7 @@ namespace ValroVio
             val *= decPlaces;
 
             // Values of -1 or less, and scaled values above 65535, throw OverflowException.
-            UInt16 test = (UInt16)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt16)val);
         }
 
         public byte[] Int32ExportCellDataAsByteArray(int row, int col)
@@ -875,11 +863,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            Int32 test = (Int32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int32)val);
         }
 
         public byte[] UInt32ExportCellDataAsByteArray(int row, int col)
@@ -907,11 +891,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            UInt32 test = (UInt32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt32)val);
         }
 
         public byte[] ByteExportRowHeaderCellDataAsByteArray(int row)
@@ -925,11 +905,7 @@ namespace ValroVio
 
             // Row headings are truncated without scaling. A value outside 0 to 255 throws
             // OverflowException.
-            byte test = (byte)val;
-
-            byte[] value = { test };
-
-            return value;
+            return new byte[] { (byte)val };
         }
 
         public byte[] Int16ExportRowHeaderCellDataAsByteArray(int row)
@@ -951,11 +927,7 @@ namespace ValroVio
             // Row headings are scaled by rowHeaderDecimalPlaces, not by the cell setting.
             val *= decPlaces;
 
-            Int16 test = (Int16)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int16)val);
         }
 
         public byte[] UInt16ExportRowHeaderCellDataAsByteArray(int row)
@@ -976,11 +948,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            UInt16 test = (UInt16)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt16)val);
         }
 
         public byte[] Int32ExportRowHeaderCellDataAsByteArray(int row)
@@ -1001,11 +969,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            Int32 test = (Int32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int32)val);
         }
 
         public byte[] UInt32ExportRowHeaderCellDataAsByteArray(int row)
@@ -1026,11 +990,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            UInt32 test = (UInt32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt32)val);
         }
 
         public byte[] ByteExportColumnHeaderCellDataAsByteArray(int col)
@@ -1042,11 +1002,7 @@ namespace ValroVio
 
             decimal val = columnHeaderCells[col].CellValue;
 
-            byte test = (byte)val;
-
-            byte[] value = { test };
-
-            return value;
+            return new byte[] { (byte)val };
         }
 
         public byte[] Int16ExportColumnHeaderCellDataAsByteArray(int col)
@@ -1068,11 +1024,7 @@ namespace ValroVio
             // Column headings are scaled by columnHeaderDecimalPlaces.
             val *= decPlaces;
 
-            Int16 test = (Int16)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int16)val);
         }
 
         public byte[] UInt16ExportColumnHeaderCellDataAsByteArray(int col)
@@ -1093,11 +1045,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            UInt16 test = (UInt16)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt16)val);
         }
 
         public byte[] Int32ExportColumnHeaderCellDataAsByteArray(int col)
@@ -1118,11 +1066,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            Int32 test = (Int32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((Int32)val);
         }
 
         public byte[] UInt32ExportColumnHeaderCellDataAsByteArray(int col)
@@ -1143,11 +1087,7 @@ namespace ValroVio
 
             val *= decPlaces;
 
-            UInt32 test = (UInt32)val;
-
-            byte[] value = BitConverter.GetBytes(test);
-
-            return value;
+            return BitConverter.GetBytes((UInt32)val);
         }
 
         private void CopySelectedCellsToClipBoard()

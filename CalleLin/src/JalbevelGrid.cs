@@ -3210,10 +3210,7 @@ namespace CalleLin
             for (int i = 0; i < cellPlaces; i++)
                 decCnt = decCnt * 10;
             num = num * decCnt;
-            byte bVal = (byte)num;
-            byte[] bArray = { bVal };
-
-            return bArray;
+            return new byte[] { (byte)num };
         }
 
         /// <summary>
@@ -3243,12 +3240,9 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int16 bVal = (Int16)num;
             // BitConverter returns the bytes in the machine's byte order, least significant first
             // on x86 and x64. Example: 1234 as Int16 gives 0xD2, 0x04.
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int16)num);
         }
 
         public byte[] UInt16ExportCellDataAsByteArray(int row, int col)
@@ -3273,10 +3267,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt16 bVal = (UInt16)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt16)num);
         }
 
         public byte[] Int32ExportCellDataAsByteArray(int row, int col)
@@ -3301,10 +3292,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int32 bVal = (Int32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int32)num);
         }
 
         public byte[] UInt32ExportCellDataAsByteArray(int row, int col)
@@ -3329,10 +3317,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt32 bVal = (UInt32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt32)num);
         }
 
         /// <summary>
@@ -3345,11 +3330,7 @@ namespace CalleLin
                 return null;
 
             decimal num = rowHeaderCells[row].Value;
-            byte bVal = (byte)num;
-
-            byte[] bArray = { bVal };
-
-            return bArray;
+            return new byte[] { (byte)num };
         }
 
         /// <summary>
@@ -3367,10 +3348,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int16 bVal = (Int16)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int16)num);
         }
 
         public byte[] UInt16ExportRowHeaderCellDataAsByteArray(int row)
@@ -3384,10 +3362,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt16 bVal = (UInt16)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt16)num);
         }
 
         public byte[] Int32ExportRowHeaderCellDataAsByteArray(int row)
@@ -3401,10 +3376,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int32 bVal = (Int32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int32)num);
         }
 
         public byte[] UInt32ExportRowHeaderCellDataAsByteArray(int row)
@@ -3418,10 +3390,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt32 bVal = (UInt32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt32)num);
         }
 
         /// <summary>
@@ -3434,10 +3403,7 @@ namespace CalleLin
                 return null;
 
             decimal num = columnHeaderCells[col].Value;
-            byte bVal = (byte)num;
-            byte[] bArray = { bVal };
-
-            return bArray;
+            return new byte[] { (byte)num };
         }
 
         public byte[] Int16ExportColumnHeaderCellDataAsByteArray(int col)
@@ -3451,10 +3417,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int16 bVal = (Int16)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int16)num);
         }
 
         public byte[] UInt16ExportColumnHeaderCellDataAsByteArray(int col)
@@ -3468,10 +3431,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt16 bVal = (UInt16)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt16)num);
         }
 
         public byte[] Int32ExportColumnHeaderCellDataAsByteArray(int col)
@@ -3485,10 +3445,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            Int32 bVal = (Int32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((Int32)num);
         }
 
         public byte[] UInt32ExportColumnHeaderCellDataAsByteArray(int col)
@@ -3502,10 +3459,7 @@ namespace CalleLin
                 decCnt = decCnt * 10;
             num = num * decCnt;
 
-            UInt32 bVal = (UInt32)num;
-            byte[] bArray = BitConverter.GetBytes(bVal);
-
-            return bArray;
+            return BitConverter.GetBytes((UInt32)num);
         }
 
         #region Clipboard and csv Parsing Methods

@@ -704,8 +704,7 @@ namespace ValroVio
             {
                 size = g.MeasureString(s, f);
             }
-            Size stringSize = new Size((int)size.Width, (int)size.Height);
-            return stringSize;
+            return new Size((int)size.Width, (int)size.Height);
         }
         #endregion Measure String
 

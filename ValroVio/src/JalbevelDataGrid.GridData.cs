@@ -1441,18 +1441,12 @@ namespace ValroVio
         private byte[] GetBytes(string str)
         {
             // Characters outside ASCII are encoded as '?'.
-            System.Text.Encoding enc = System.Text.Encoding.ASCII;
-
-            byte[] bytes = enc.GetBytes(str);
-
-            return bytes;
+            return System.Text.Encoding.ASCII.GetBytes(str);
         }
 
         private string GetString(byte[] bytes)
         {
-            string str = System.Text.Encoding.ASCII.GetString(bytes);
-
-            return str;
+            return System.Text.Encoding.ASCII.GetString(bytes);
         }
 
         private string GetStringTrimZero(byte[] bytes)

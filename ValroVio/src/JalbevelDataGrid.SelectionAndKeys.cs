@@ -796,11 +796,9 @@ namespace ValroVio
 			else
 			{
 				//see if there is a selected cell
-				NumericCell fromCell = null;
-
 				// When no cell is being edited, the first key typed starts editing the top-left
 				// selected cell. The recursive call then takes the editing branch with that key.
-				fromCell = this.SelectedCell;
+				NumericCell fromCell = this.SelectedCell;
 				if (fromCell != null)
 				{
 					selectedCellList.Clear();

@@ -1733,9 +1733,7 @@ namespace CalleLin
 				return 0;
 
 			decimal factorAll = (currentValue - min) / (Max - min);
-			double result = Convert.ToDouble(factorAll);
-
-			return result;
+			return Convert.ToDouble(factorAll);
 		}
 
 		/// <summary>
@@ -3792,15 +3790,12 @@ namespace CalleLin
         /// </summary>
         private byte[] GetBytes(string str)
         {
-            Encoding ascii = Encoding.ASCII;
-            byte[] bytes = ascii.GetBytes(str);
-            return bytes;
+            return Encoding.ASCII.GetBytes(str);
         }
 
         private string GetString(byte[] bytes)
         {
-            string str = Encoding.ASCII.GetString(bytes);
-            return str;
+            return Encoding.ASCII.GetString(bytes);
         }
 
         private string GetStringTrimZero(byte[] bytes)
@@ -4850,12 +4845,11 @@ namespace CalleLin
                 // and ready to receive below.  I didn't want to drop key presses
                 // from arriving at the grid.
 
-                GridCell gc = null;
                 // StartEditingCell sets editingCell, so the recursive call below takes the first
                 // branch and cannot recurse again. Starting the edit also saves an undo level and
                 // clears the cell's text, so the key press replaces the old value rather than
                 // extending it.
-                gc = SelectedCell;
+                GridCell gc = SelectedCell;
 
                 if (gc != null)
                 {
@@ -5805,9 +5799,7 @@ namespace CalleLin
                 szTemp = g.MeasureString(s, f);
             }
 
-            Size szFinal = new Size((int)szTemp.Width, (int)szTemp.Height);
-
-            return szFinal;
+            return new Size((int)szTemp.Width, (int)szTemp.Height);
         }
 
         protected override void OnLayout(LayoutEventArgs levent)

@@ -1464,8 +1464,7 @@ namespace DataChartControl
 		private void DrawYaxisTitle(Graphics g, string text)
 		{
 			StringFormat stringFormat = new StringFormat(StringFormatFlags.DirectionVertical);
-			SizeF textSize = new SizeF();
-			textSize = g.MeasureString(text, titleFont);
+			SizeF textSize = g.MeasureString(text, titleFont);
 			PointF point = new PointF(10, rectChartPlot.Y + rectChartPlot.Height / 2 - (textSize.Width / 2));
 			g.DrawString(text, titleFont, brushSelectedTitleFont, new PointF(point.X, point.Y), stringFormat);
 		}

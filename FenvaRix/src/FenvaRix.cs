@@ -564,10 +564,8 @@ namespace FenvaRix
             if (_TitleText == null) return;
 
             Brush fontBrush = new SolidBrush(_TitleColor);
-            SizeF textSize = new SizeF();
-
             // Title point, title string center at center top
-            textSize = g.MeasureString(_TitleText, _FontTitle, rectPlotArea.Width);
+            SizeF textSize = g.MeasureString(_TitleText, _FontTitle, rectPlotArea.Width);
             // Centred on the plot width and placed 2 px below the plot area top.
             PointF pt = new PointF((rectPlotArea.Width / 2 - textSize.Width / 2), (rectPlotArea.Y + 2));
 
@@ -591,10 +589,8 @@ namespace FenvaRix
 
             Brush fontBrush = new SolidBrush(_TitleColorY_Axis);
             StringFormat sf = new StringFormat(StringFormatFlags.DirectionVertical);
-            SizeF textSize = new SizeF();
-            
             // Title point, title string center at center left
-            textSize = g.MeasureString(_TitleTextY_Axis, _TitleFontY_Axis, rectPlotArea.Height);
+            SizeF textSize = g.MeasureString(_TitleTextY_Axis, _TitleFontY_Axis, rectPlotArea.Height);
             // The text is measured unrotated, so Width is its length and Height its thickness.
             // After the vertical format turns it, Width is used to centre it vertically, and
             // Height plus the padding comes off the left of the graph area; a 20 px thick title
@@ -622,10 +618,8 @@ namespace FenvaRix
             if (_TitleTextX_Axis == null) return;
 
             Brush fontBrush = new SolidBrush(_TitleColorX_Axis);
-            SizeF textSize = new SizeF();
-
             // X-Axis string size
-            textSize = g.MeasureString(_TitleTextX_Axis, _TitleFontX_Axis, rectPlotArea.Width);
+            SizeF textSize = g.MeasureString(_TitleTextX_Axis, _TitleFontX_Axis, rectPlotArea.Width);
 
             // reference outer variable
             rectGraphArea.Height -= (int)textSize.Height;

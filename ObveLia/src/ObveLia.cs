@@ -1750,8 +1750,7 @@ namespace ObveLia
                         fileReader.Read(this.byteArrayFirmwareImage, 0, this.byteArrayFirmwareImage.Length);
                         this.myStream.Close();
 
-                        byte[] tmpArray = new byte[4];
-                        tmpArray = BitConverter.GetBytes(this.firmwareValidationCode);
+                        byte[] tmpArray = BitConverter.GetBytes(this.firmwareValidationCode);
                         // Validation code is stamped into the image before writing, at the
                         // position of firmwareValidationAddress in the buffer (offset by the
                         // 80-byte header). This overwrites whatever the file held at that
@@ -1810,8 +1809,7 @@ namespace ObveLia
                     fileReader.Read(this.byteArrayFirmwareImage, 0, this.byteArrayFirmwareImage.Length);
                     this.myStream.Close();
 
-                    byte[] tmpArray = new byte[4];
-                    tmpArray = BitConverter.GetBytes(this.firmwareValidationCode);
+                    byte[] tmpArray = BitConverter.GetBytes(this.firmwareValidationCode);
                     uint index = this.firmwareValidationAddress - this.firmwareStartAddress + FIRMWARE_HEADER_SIZE;
                     Array.Copy(tmpArray, 0, this.byteArrayFirmwareImage, index, 4);
 

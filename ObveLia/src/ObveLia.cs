@@ -345,11 +345,11 @@ namespace ObveLia
             ushort index = 8;
             // A reply carries the address at bytes 2..5 and the count at 6..7, with data from byte
             // 8. A count above 56 would run past the 64-byte report and throw.
-            byte[] ltmpRdBuf = new byte[count];
-            Array.Copy(inputReportBuffer, index, ltmpRdBuf, 0, count);
+            byte[] readBuffer = new byte[count];
+            Array.Copy(inputReportBuffer, index, readBuffer, 0, count);
             if (FramReadFunction != null)
             {
-                FramReadFunction(address, count, ltmpRdBuf);
+                FramReadFunction(address, count, readBuffer);
             }
         }
 
@@ -420,11 +420,11 @@ namespace ObveLia
             uint address = BitConverter.ToUInt32(inputReportBuffer, 2);
             ushort count = BitConverter.ToUInt16(inputReportBuffer, 6);
             ushort index = 8;
-            byte[] ltmpRdBuf = new byte[count];
-            Array.Copy(inputReportBuffer, index, ltmpRdBuf, 0, count);
+            byte[] readBuffer = new byte[count];
+            Array.Copy(inputReportBuffer, index, readBuffer, 0, count);
             if (FlashReadFunction != null)
             {
-                FlashReadFunction(address, count, ltmpRdBuf);
+                FlashReadFunction(address, count, readBuffer);
             }
         }
 
@@ -511,8 +511,7 @@ namespace ObveLia
         {
             try
             {
-                ushort m = BitConverter.ToUInt16(inputReportBuffer, 2);
-                this.operatingMode = (UsbMode)m;
+                this.operatingMode = (UsbMode)BitConverter.ToUInt16(inputReportBuffer, 2);
                 this.SendOperatingModeArrivedEvent(new OperatingModeArgs(this.operatingMode));
             }
             catch (Exception ex)
@@ -541,8 +540,7 @@ namespace ObveLia
         {
             try
             {
-                uint v = BitConverter.ToUInt32(inputReportBuffer, 2);
-                this.controllerFlashImageVersion = v;
+                this.controllerFlashImageVersion = BitConverter.ToUInt32(inputReportBuffer, 2);
                 this.SendImageVersionArrivedEvent(new ImageVersionArgs(this.controllerFlashImageVersion));
             }
             catch (Exception ex)
@@ -1763,8 +1761,8 @@ namespace ObveLia
                         // stores it there, and the file must carry the same id as the one
                         // requested in UpdateFirmware.
                         Array.Copy(byteArrayFirmwareImage, 32, tmpArray, 0, 4);
-                        uint agency = BitConverter.ToUInt32(tmpArray, 0);
-                        if (agency != this.firmwareImageId)
+                        uint fileImageId = BitConverter.ToUInt32(tmpArray, 0);
+                        if (fileImageId != this.firmwareImageId)
                         {
                             MessageBox.Show("Invalid Controller Image file.", "File Error.", MessageBoxButtons.OK);
                             return false;
@@ -1815,8 +1813,8 @@ namespace ObveLia
 
                     tmpArray = new byte[4];
                     Array.Copy(byteArrayFirmwareImage, 32, tmpArray, 0, 4);
-                    uint agency = BitConverter.ToUInt32(tmpArray, 0);
-                    if (agency != this.firmwareImageId)
+                    uint fileImageId = BitConverter.ToUInt32(tmpArray, 0);
+                    if (fileImageId != this.firmwareImageId)
                     {
                         MessageBox.Show("Invalid Controller Image file.", "File Error.", MessageBoxButtons.OK);
                         return false;

@@ -311,8 +311,8 @@ namespace ValraNex
         }
 
         /// <summary>
-        /// Uses the same seed and the full length as InitializeChecksum. CheckForDataLogSave
-        /// compares the two, so both must stay identical.
+        /// The CRC of the whole log; InitializeChecksum stores it as the baseline that
+        /// CheckForDataLogSave compares against.
         /// </summary>
         public ushort CalcChecksum()
         {
@@ -321,7 +321,7 @@ namespace ValraNex
 
         public void InitializeChecksum()
         {
-            dataChecksum = crcCalc.FastCrc16(0xFFFF, byteArrayDataLog, byteArrayDataLog.Length);
+            dataChecksum = CalcChecksum();
         }
 
         //

@@ -240,8 +240,7 @@ namespace SyraLio
 		}
 		
 		public void InitializeChecksum() {
-			// do not include the checksum at the end of the file in the checksum - wouldnt work!
-			this.setupDataChecksum=crcCalc.FastCrc16(0xffff,byteArray,(int)setupDataSize-4);
+			this.setupDataChecksum=CalcChecksum();
 		}
 		
 	
